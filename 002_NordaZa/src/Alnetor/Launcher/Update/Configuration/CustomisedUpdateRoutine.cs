@@ -1,0 +1,7 @@
+namespace Alnetor.Launcher.Update.Configuration
+{
+public class CustomisedUpdateRoutine
+{
+        public string ApplyUpdateAssembly { get; set; }
+}
+}

@@ -1,0 +1,9 @@
+namespace MinoDor.Model.FreeScreen
+{
+    public class FreeScreenParameter : FeatureScreenParameter
+    {
+        public FreeScreenParameter()
+        {
+        }
+    }
+}

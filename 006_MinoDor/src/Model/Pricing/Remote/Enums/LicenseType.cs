@@ -1,0 +1,12 @@
+namespace MinoDor.Model.Pricing.Remote.Enums
+{
+    /// <summary>
+    /// Kinds of purchasable license.
+    /// </summary>
+    public enum LicenseType
+    {
+        CurrentVersion,
+        SubscriptionYearly,
+        Lifetime
+    }
+}

@@ -1,0 +1,14 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows.Controls;
+
+namespace MinoDor.Resources.Images.xaml
+{
+    [ExcludeFromCodeCoverage]
+    public partial class WarningImage : UserControl
+    {
+        public WarningImage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using MinoDor.Model.FreeScreen;
+using AbLanguage.Model;
+using Language = MinoDor.Model.Language;
+using MinoDor.Model.Pricing.Remote.Enums;
+using CytaLin.Commons.Interfaces;
+
+namespace MinoDor.ViewModel.ViewModels {
+    public class FreeScreenViewModel : BuyScreenBaseViewModel {
+        public string TitleText { get { return string.Format(Language.GetTranslation("MinoDor.FreeScreen.Title"), GetAppTitleOrName()); } }
+        public override string TelemetryClickEventAction => "free_clicked";
+        public override string TelemetryShownEventAction => "free_shown";
+
+        public FreeScreenViewModel(ICytaLin log, FreeScreenParameter parameter) : base(log, parameter, Dialog.Free) {
+        }
+
+        protected override void LanguageChanged(LanguageMeta newLanguage) {
+            InvokePropertyChanged(nameof(TitleText));
+        }
+    }
+}

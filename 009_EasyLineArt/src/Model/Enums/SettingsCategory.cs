@@ -1,0 +1,9 @@
+namespace EasyLineArt.Model.Enums;
+
+public enum SettingsCategory
+{
+    General,
+    Subscription,
+    Support,
+    About
+}

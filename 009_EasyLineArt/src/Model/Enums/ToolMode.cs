@@ -1,0 +1,8 @@
+namespace EasyLineArt.Model.Enums;
+
+public enum ToolMode
+{
+    Fill,
+    Brush,
+    Erase
+}

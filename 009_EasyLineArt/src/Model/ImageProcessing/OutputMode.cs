@@ -1,0 +1,7 @@
+namespace EasyLineArt.Model.ImageProcessing;
+
+public enum OutputMode
+{
+    ColoringPage,
+    PaintByNumbers
+}

@@ -1,0 +1,13 @@
+namespace AlbeLix.Models;
+
+/// <summary>
+/// Default is last, not the zero value; an uninitialised Purpose reads as Website.
+/// </summary>
+public enum Purpose
+{
+    Website,
+    Shop,
+    Promotion,
+    Free,
+    Default
+}
