@@ -137,11 +137,9 @@ namespace CytaLin.Logger
             _rollingFileAppender.MaximumFileSize = _logFileSize;
             _rollingFileAppender.RollingStyle = log4net.Appender.RollingFileAppender.RollingMode.Size;
             _rollingFileAppender.StaticLogFileName = true;
-            // PreserveLogFileNameExtension and LockingModel are assigned after ActivateOptions, so
-            // they are set on an appender that is already activated.
-            _rollingFileAppender.ActivateOptions();
             _rollingFileAppender.PreserveLogFileNameExtension = true;
             _rollingFileAppender.LockingModel = _lockingModel;
+            _rollingFileAppender.ActivateOptions();
 
             _traceAppender = new log4net.Appender.TraceAppender();
             _traceAppender.Layout = patternLayout;

@@ -14,14 +14,16 @@ namespace AlbeLix.Helpers
         ///     Throws an <see cref="ArgumentNullException" /> if the specified <paramref name="objectToCheck" /> is null.
         /// </summary>
         /// <param name="objectToCheck">The value to verify for null.</param>
-        /// <param name="parameterName">The name of the value being verified.</param>
+        /// <param name="parameterName">The name of the value being verified; the caller's expression by default.</param>
+        /// <returns>The checked value.</returns>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static void ThrowIfNull(
-            object objectToCheck,
-            string parameterName)
+        public static T ThrowIfNull<T>(
+            T objectToCheck,
+            [CallerArgumentExpression(nameof(objectToCheck))] string parameterName = null)
         {
             if (objectToCheck == null)
                 throw new ArgumentNullException(parameterName);
+            return objectToCheck;
         }
 
         /// <summary>
@@ -33,7 +35,7 @@ namespace AlbeLix.Helpers
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static void ThrowIfNullOrWhitespace(
             string objectToCheck,
-            string parameterName)
+            [CallerArgumentExpression(nameof(objectToCheck))] string parameterName = null)
         {
             // Empty and whitespace-only strings also throw ArgumentNullException, not
             // ArgumentException.
@@ -50,7 +52,7 @@ namespace AlbeLix.Helpers
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static void ThrowIfZeroOrLess(
             int objectToCheck,
-            string parameterName)
+            [CallerArgumentExpression(nameof(objectToCheck))] string parameterName = null)
         {
             if (objectToCheck <= 0)
                 throw new ArgumentOutOfRangeException(parameterName);

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Text.Json;
 using System.Xml.Serialization;
-using AlbeLix.Exceptions;
 
 namespace AlbeLix.Helpers
 {

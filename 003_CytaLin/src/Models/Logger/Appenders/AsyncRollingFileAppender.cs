@@ -51,12 +51,12 @@ namespace CytaLin.Models.Logger.Appenders
         }
 
         /// <summary>
-        /// async void: log4net does not wait for the returned task, so base.OnClose runs after the
-        /// caller has returned.
+        /// Writes the pending events and closes the file before Close returns, so a restarted
+        /// appender can open the same file.
         /// </summary>
-        protected override async void OnClose()
+        protected override void OnClose()
         {
-            await Flush();
+            FlushQueue();
             
             _onClosing = true;
             // Waits up to 10 seconds for the consumer loop to exit before the file is closed.
