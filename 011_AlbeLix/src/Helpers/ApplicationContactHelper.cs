@@ -88,7 +88,9 @@ namespace AlbeLix.Helpers
         {
             AboutUs,
             Registration,
-            Settings
+            Settings,
+            LicenseRegistration,
+            TechSupport
         }
     }
 }

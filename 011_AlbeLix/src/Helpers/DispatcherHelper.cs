@@ -131,6 +131,11 @@ public static class DispatcherHelper
     }
 
     /// <summary>
+    /// Gets the <see cref="Dispatcher"/> of the <see cref="Application.Current"/>, or <see langword="null"/>.
+    /// </summary>
+    public static Dispatcher GetUiDispatcher() => GetUiDispatcher(null);
+
+    /// <summary>
     /// Gets the <see cref="Dispatcher"/> of the specified <paramref name="dispatcherObject"/>
     /// if not null otherwise the <see cref="Application.Current"/> but at least <see langword="null"/>.
     /// </summary>

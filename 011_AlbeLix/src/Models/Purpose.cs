@@ -9,5 +9,12 @@ public enum Purpose
     Shop,
     Promotion,
     Free,
-    Default
+    Default,
+    Subscription,
+    Shareware,
+    ActivationRequired,
+
+    // Other spellings of the same meanings.
+    RentalRegistered = Subscription,
+    Trial = Shareware
 }

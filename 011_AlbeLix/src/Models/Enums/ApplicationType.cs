@@ -18,5 +18,15 @@ public enum ApplicationType
     /// <summary>
     /// The full version of the application.
     /// </summary>
-    Unrestricted
+    Unrestricted,
+
+    // Other spellings of the same three meanings.
+    Unknown = None,
+    Undefined = None,
+    Single = None,
+    Free = Restricted,
+    RESTRICTED = Restricted,
+    Unregistered = Restricted,
+    Paid = Unrestricted,
+    Premium = Unrestricted
 }
