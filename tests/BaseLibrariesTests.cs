@@ -108,5 +108,14 @@ namespace Tests
             Assert.Same(settings, Guard.ThrowIfNull(settings));
             Assert.Equal("count", Assert.Throws<ArgumentOutOfRangeException>(() => { var count = 0; Guard.ThrowIfZeroOrLess(count); }).ParamName);
         }
+    
+        [Fact]
+        public void RemoteHostSetting_PointsANamedHostAtTheStandIn()
+        {
+            var address = StandIn.Server.BaseAddress;
+
+            Assert.Equal(address + "/IsOnline.txt?x={0}", RemoteHostSetting.Resolve("https://status.example/IsOnline.txt?x={0}"));
+            Assert.Equal("https://unlisted.example/a", RemoteHostSetting.Resolve("https://unlisted.example/a"));
+        }
     }
 }

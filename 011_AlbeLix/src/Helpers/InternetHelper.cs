@@ -35,7 +35,7 @@ namespace AlbeLix.Helpers
                     const string serverOnline = "https://status.example/IsServiceOnline.txt";
 
                     using var client = new WebClient();
-                    var result = client.DownloadString(serverOnline);
+                    var result = client.DownloadString(RemoteHostSetting.Resolve(serverOnline));
 
                     return result == "yes";
                 }

@@ -39,7 +39,7 @@ public sealed class OnlineCheckConfiguration
     /// The URL is expected to provide a simple plain text answer so that the content does not need to be analyzed.
     /// Leave <c>null</c> to prevent checking this URL. Then at least <see cref="PrimaryTestUrl"/> has to be provided.
     /// </summary>
-    public string SecondaryTestUrl { get; set; } = "https://status.example/IsOnline.txt";
+    public string SecondaryTestUrl { get; set; } = RemoteHostSetting.Resolve("https://status.example/IsOnline.txt");
 
     /// <summary>
     /// Gets or sets the tertiary URL to perform online status checks against. Should point to a fast-responding website API.
@@ -47,7 +47,7 @@ public sealed class OnlineCheckConfiguration
     /// Since Windows 10 every PC/laptop runs a "connecttest" service which provides this URL.
     /// Leave <c>null</c> to prevent checking this URL.
     /// </summary>
-    public string TertiaryTestUrl { get; set; } = "http://www.msftconnecttest.com/connecttest.txt";
+    public string TertiaryTestUrl { get; set; } = RemoteHostSetting.Resolve("http://www.msftconnecttest.com/connecttest.txt");
 
     /// <summary>
     /// Gets or sets a set of socket error codes that indicate a global network failure.
