@@ -5,7 +5,7 @@ using SollaVan.Model.Analytics;
 using SollaVan.Model.Analytics.Interfaces;
 using SollaVan.Model.Analytics.Remote;
 using AlbeLix.Models;
-using LordaNia;
+using AbLanguage;
 using CytaLin.Commons.Interfaces;
 
 namespace SollaVan

@@ -39,7 +39,7 @@ namespace DrabeRex
         // --- Static --- //
         private static readonly object _lockObject = new object();
         private static readonly string _accessToken = "YOUR_ACCESS_TOKEN";
-        private static readonly string _remoteTelemetryHost = "https://telemetry.example/v1";
+        private static readonly string _remoteTelemetryHost = RemoteHostSetting.Resolve("https://telemetry.example/v1");
 
         /// <summary>
         /// When true, CheckComposed throws instead of only logging; this is separate from

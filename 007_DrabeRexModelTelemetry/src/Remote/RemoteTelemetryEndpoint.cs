@@ -15,11 +15,13 @@ using System.Threading.Tasks;
 using AlbeLix;
 using AlbeLix.Helpers;
 using AlbeLix.Models;
+using AlbeLix.Models.Remote.Enums;
 using AlbeLix.Models.Remote.Models;
 using DrabeRex.Model.Telemetry.Remote.Enums;
 using DrabeRex.Model.Telemetry.Remote.Interfaces;
 using DrabeRex.Model.Telemetry.Remote.Models;
 using RestSharp;
+using RemoteEndpointRequest = DrabeRex.Model.Telemetry.Remote.Models.RemoteEndpointRequest;
 
 namespace DrabeRex.Model.Telemetry.Remote;
 
@@ -95,9 +97,9 @@ public sealed class RemoteTelemetryEndpoint : IRemoteTelemetryEndpoint
             // than typed objects.
             meta = JsonSerializer.Serialize(jNode1);
             data = JsonSerializer.Serialize(jNode2);
-            // An empty array, as in "meta": [], becomes an empty string.
-            if (string.Equals(meta, "{[]}") || string.Equals(meta, "[]")) meta = string.Empty;
-            if (string.Equals(data, "{[]}") || string.Equals(data, "[]")) data = string.Empty;
+            // An empty object or array, as in "meta": [], becomes an empty string.
+            if (string.Equals(meta, "{}") || string.Equals(meta, "[]")) meta = string.Empty;
+            if (string.Equals(data, "{}") || string.Equals(data, "[]")) data = string.Empty;
         }
         // Convert.ToInt32 yields the numeric status, e.g. Created becomes 201, which is the value
         // the service's status switch matches on.
@@ -139,10 +141,9 @@ public sealed class RemoteTelemetryEndpoint : IRemoteTelemetryEndpoint
         }
         else if (request.Payload != null)
         {
-            restRequest.AddJsonBody(request.Payload);
-            var parameter = restRequest.Parameters.FirstOrDefault(x => x.Type == ParameterType.RequestBody);
-            if (parameter != null)
-                hash = HashHelper.CreateMd5Utf8String(parameter.Value + _hashExtension);
+            var json = JsonSerializer.Serialize(request.Payload);
+            restRequest.AddStringBody(json, DataFormat.Json);
+            hash = HashHelper.CreateMd5Utf8String(json + _hashExtension);
         }
 
         Guard.ThrowIfNull(hash);

@@ -12,6 +12,7 @@ using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using AlbeLix.Helpers;
+using AlbeLix.Models.Remote.Enums;
 using AlbeLix.Models.Remote.Models;
 using CytaLin.Commons.Interfaces;
 using DrabeRex.Model.Helpers;
@@ -21,6 +22,7 @@ using DrabeRex.Model.Telemetry.Remote.Enums;
 using DrabeRex.Model.Telemetry.Remote.Interfaces;
 using DrabeRex.Model.Telemetry.Remote.Models;
 using RestSharp;
+using RemoteEndpointRequest = DrabeRex.Model.Telemetry.Remote.Models.RemoteEndpointRequest;
 
 namespace DrabeRex.Model.Telemetry.Remote;
 

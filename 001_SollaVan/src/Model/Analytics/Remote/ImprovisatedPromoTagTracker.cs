@@ -78,7 +78,7 @@ namespace SollaVan.Model.Analytics.Remote
                 parameter.Add(ParameterLanguageCode, cultureInfo.Name);
 
             // The number passed is 15000, which reads as a timeout in milliseconds.
-            var result = await InternetHelper.GetRequest(Api, parameter, 15000);
+            var result = await InternetHelper.GetRequest(RemoteHostSetting.Resolve(Api), parameter, 15000);
             
             // Only the response "true" (any casing) records the tag; "false" leaves it unrecorded,
             // so it is sent again next time. Any other non-empty text makes bool.Parse throw.
