@@ -591,10 +591,6 @@ namespace MinoDor
                 {
                     // Wait a short amount of time to prevent resetting the WindowState when the Window is shown in the TaskBar only shortly
                     await Task.Delay(200);
-                    // The flag is set on the worker thread before the dialog is queued, so
-                    // repeated state changes during the delay do not queue a second subscription
-                    // screen.
-                    _subscriptionScreenShown = true;
 
                     DispatcherHelper.InvokeIfRequired(Dispatcher, () => ShowSubscriptionScreen());
                 });
@@ -802,6 +798,8 @@ namespace MinoDor
                 {
                     Log?.Error("Error while restoring settings backup after import failed");
                 }
+                // Runs before InitializeLanguage, so the language is set up here for the message.
+                Language ??= new Language(Settings.Language, Log);
                 AbMessageBox.Show(Language.GetTranslation("MinoDor.SettingsImportExport.Import.Error.LoadOldSetting"), 
                     Language.GetTranslation("MinoDor.SettingsImportExport.Import.Error"),
                     MessageBoxButton.OK, AbMessageBoxImage.Error);

@@ -33,7 +33,8 @@ namespace MinoDor.Helpers
             { Dialog.TrialExpiredSpecialOffer, "trial-expired-specialoffer" },
             { Dialog.TrialExpired, "trial-expired" },
             { Dialog.TrialFunctionUpgrade, "trial-functionupgrade" },
-            { Dialog.Free, "free" }
+            { Dialog.Free, "free" },
+            { Dialog.BuyScreenSkipLimitationDialog, "buyscreen-skiplimitation" }
         };
 
         private static readonly Dictionary<Dialog, Discount> _dialogDiscounts = new()
@@ -51,7 +52,8 @@ namespace MinoDor.Helpers
             { Dialog.TrialExpiredSpecialOffer, Discount.Offer },
             { Dialog.TrialExpired, Discount.None },
             { Dialog.TrialFunctionUpgrade, Discount.None },
-            { Dialog.Free, Discount.Offer }
+            { Dialog.Free, Discount.Offer },
+            { Dialog.BuyScreenSkipLimitationDialog, Discount.None }
         };
 
         private static readonly Dictionary<Discount, string> _functions = new()

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Runtime.ExceptionServices;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 using DradeRia.Interfaces;
 using DradeRiaDefault;

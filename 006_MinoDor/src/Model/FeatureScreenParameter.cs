@@ -1,5 +1,5 @@
 using AlbeLix.Models;
-using LordaNia.Interface;
+using AbLanguage.Interface;
 
 namespace MinoDor.Model
 {

@@ -1,6 +1,6 @@
 using AlbeLix.Models;
 using MinoDor.Model.Interfaces;
-using LordaNia.Interface;
+using AbLanguage.Interface;
 using System.Windows;
 
 namespace MinoDor.Model

@@ -8,5 +8,7 @@ namespace MinoDor.Model.Enums
         None,
         Active,
         Inactive,
+        NOTEXPIRED = Active,
+        EXPIRED = Inactive,
     }
 }

@@ -16,7 +16,7 @@ namespace MinoDor.Model.LanvenexRegistration
 {
     public class LanvenexRegistration
     {
-        private static readonly string _url = "https://mobile-coupon-manager-api.vendor.example";
+        private static readonly string _url = RemoteHostSetting.Resolve("https://mobile-coupon-manager-api.vendor.example");
         private static readonly string _route = "/mobile-reg.php";
 
         private static readonly string _appNameParameter = "app";

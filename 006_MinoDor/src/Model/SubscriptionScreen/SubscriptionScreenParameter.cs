@@ -2,7 +2,7 @@ using System;
 using AlbeLix.Helpers;
 using AlbeLix.Models;
 using MinoDor.Model.Pricing.Remote.Enums;
-using LordaNia.Interface;
+using AbLanguage.Interface;
 using CynoRia;
 using CynoRia.Model;
 using CynoRia.Services;

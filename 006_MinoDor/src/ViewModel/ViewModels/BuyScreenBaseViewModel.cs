@@ -1,7 +1,6 @@
 using MinoDor.Model;
 using MinoDor.Model.Pricing.Remote.Enums;
 using AbLanguage.Model;
-using Language = MinoDor.Model.Language;
 using CytaLin.Commons.Interfaces;
 using System.Windows;
 using AlbeLix.Helpers;

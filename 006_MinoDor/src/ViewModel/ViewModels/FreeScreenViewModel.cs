@@ -1,6 +1,5 @@
 using MinoDor.Model.FreeScreen;
 using AbLanguage.Model;
-using Language = MinoDor.Model.Language;
 using MinoDor.Model.Pricing.Remote.Enums;
 using CytaLin.Commons.Interfaces;
 

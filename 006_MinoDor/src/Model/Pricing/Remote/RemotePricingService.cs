@@ -17,7 +17,7 @@ namespace MinoDor.Model.Pricing.Remote
 {
     public sealed class RemotePricingService : IRemotePricingService
     {
-        private readonly string _remoteLicenseHost = "https://datahub.vendor.example/v1/";
+        private readonly string _remoteLicenseHost = RemoteHostSetting.Resolve("https://datahub.vendor.example/v1/");
         private readonly string _routePriceInformation = "products/{0}";
         private readonly string _routeOfferPriceInformation = "offers/inappadbuydiscount{0}";
         private readonly string _priceInformationAccessToken = "<PRICE_INFORMATION_ACCESS_TOKEN>";
@@ -55,7 +55,7 @@ namespace MinoDor.Model.Pricing.Remote
 
             var request = new RemoteEndpointRequest(string.Format(_routePriceInformation, appInformation.AppId), null, _priceInformationAccessToken, headers);
 
-            var response = await _remotePriceEndpoint.Request(_log, request);
+            var response = await _remotePriceEndpoint.Request(_log, request, RemoteRequestType.Get);
             return ParsePriceResponse(response);
         }
 
@@ -71,7 +71,7 @@ namespace MinoDor.Model.Pricing.Remote
 
             var request = new RemoteEndpointRequest(string.Format(_routeOfferPriceInformation, appInformation.AppId), null, _priceInformationAccessToken, headers);
 
-            var response = await _remotePriceEndpoint.Request(_log, request);
+            var response = await _remotePriceEndpoint.Request(_log, request, RemoteRequestType.Get);
             return ParseOfferPriceResponse(appInformation.AppId, response);
         }
 

@@ -44,7 +44,7 @@ namespace MinoDor.View.Controls.LanveNexRegistration {
             }
 
             try {
-                var result = serial.Equals(_alternativeKey);
+                var result = serial.Equals(_alternativeKey, StringComparison.OrdinalIgnoreCase);
                 if (!result) {
                     result = await LanvenexRegistration.SerialOnlineCheck(appName, serial, email);
                 }

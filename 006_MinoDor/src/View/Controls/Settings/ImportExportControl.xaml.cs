@@ -4,7 +4,7 @@
  */
 using MinoDor.Model;
 using MinoDor.ViewModel.ViewModels;
-using LordaNia;
+using AbLanguage;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;

@@ -25,6 +25,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -35,8 +36,7 @@ namespace MinoDor.ViewModel.ViewModels.Settings
     /// <summary>
     /// Base view model for the settings screen. It drives the update check and download, language
     /// switching, support links, the screen recorder, diagnostics collection and settings export
-    /// and import. Derived classes must override ProcessSettingsImportData for import to do
-    /// anything.
+    /// and import.
     /// </summary>
     public abstract class SettingsViewModelBase : BaseViewModel
     {
@@ -607,9 +607,25 @@ namespace MinoDor.ViewModel.ViewModels.Settings
             }
         }
 
+        /// <summary>
+        /// Stages the extracted import for the restart: only the files and folders that the
+        /// configuration exports stay in the import folder, which AbstractApplication copies over
+        /// the settings on the next start.
+        /// </summary>
         protected virtual void ProcessSettingsImportData(Model.SettingsExportImportConfiguration configuration, string importedSettingsFolder)
         {
-            throw new NotSupportedException();
+            foreach (var file in Directory.GetFiles(importedSettingsFolder))
+            {
+                if (configuration.Files == null || !configuration.Files.Contains(Path.GetFileName(file)))
+                    File.Delete(file);
+            }
+
+            foreach (var folder in Directory.GetDirectories(importedSettingsFolder))
+            {
+                var name = Path.GetFileName(folder);
+                if (configuration.Folders == null || !configuration.Folders.Keys.Any(key => key.Split(Path.DirectorySeparatorChar)[0] == name))
+                    Directory.Delete(folder, true);
+            }
         }
 
         private bool CanCollectSystemInformation(object o)
@@ -648,7 +664,7 @@ namespace MinoDor.ViewModel.ViewModels.Settings
         {
             try
             {
-                if (WindowsVersionHelper.Version >= WindowsVersionHelper.WindowsVersion.Windows11 && Enum.TryParse(WindowsVersionHelper.UpdateVersion, out Windows11Version minorVersion) && minorVersion >= Windows11Version.Version23H2)
+                if (WindowsVersionHelper.Version >= WindowsVersion.Win11 && Enum.TryParse(WindowsVersionHelper.UpdateVersion, out Windows11Version minorVersion) && minorVersion >= Windows11Version.Win11_23H2)
                 {
                     System.Diagnostics.Process.Start("snippingtool.exe", "/clip");
                 }
@@ -935,8 +951,7 @@ namespace MinoDor.ViewModel.ViewModels.Settings
                         return;
                     }
 
-                    // The base implementation throws NotSupportedException. The outer catch then
-                    // reports a generic import error.
+                    // A failure here is reported by the outer catch as a generic import error.
                     ProcessSettingsImportData(_settingsExportImportConfiguration, tempExtractPath);
 
                     SettingsExportImportInfo = _language.GetTranslation("MinoDor.SettingsImportExport.Import.Finish");

@@ -1,7 +1,7 @@
 namespace MinoDor.Model.Pricing.Remote.Enums
 {
     /// <summary>
-    /// Each value must have matching entries in both DiscountAndUrlHelper tables.
+    /// Each value (not the aliases) must have matching entries in both DiscountAndUrlHelper tables.
     /// </summary>
     public enum Dialog
     {
@@ -18,6 +18,14 @@ namespace MinoDor.Model.Pricing.Remote.Enums
         TrialExpiredSpecialOffer,
         TrialExpired,
         TrialFunctionUpgrade,
-        Free
+        Free,
+        BuyScreenSkipLimitationDialog,
+
+        // Spellings of the callers for the same dialogs
+        TrialOver = TrialExpired,
+        TrialOverFirstTime = TrialExpiredSpecialOffer,
+        DaysLeftDonation = LicenseWithin,
+        DaysLeftFunctionUpgrade = LicenseExpired,
+        FirstTimeDiscount = LicenseExpiredSpecialOffer
     }
 }
