@@ -103,8 +103,8 @@ namespace TordeLio.Abstractions.Model
 		/// <param name="customIconKey">specifies an optional custom icon key which is used to resolve an icon resource from the <see cref="TordeLioConfiguration">TordeLioConfiguration</see>. If specified, this
 		/// overrides the more generic <see cref="DialogArgs.Type">DialogType</see> setting.</param>
 		/// <param name="type"></param>
-		public SuppressibleAlertDialogArgs(DialogCancelOptions cancelOptions = DialogCancelOptions.None,
-			System.Linq.Expressions.Expression<Func<bool>> dontShowAgainExpression = null,
+		public SuppressibleAlertDialogArgs(DialogCancelOptions cancelOptions,
+			System.Linq.Expressions.Expression<Func<bool>> dontShowAgainExpression,
 			string customIconKey = null, DialogType type = DialogType.Neutral)
 			: this(cancelOptions, Accessor<bool>.FromExpression(dontShowAgainExpression), customIconKey, type)
 		{

@@ -168,7 +168,7 @@ namespace TordeLio.Abstractions.Model
 		/// overrides the more generic <see cref="DialogArgs.Type">DialogType</see> setting.</param>
 		/// <param name="type"></param>
 		public SuppressibleConfirmationDialogArgs(DialogCancelOptions cancelOptions, T confirmValue, T denyValue,
-			System.Linq.Expressions.Expression<Func<bool>> dontShowAgainExpression = null,
+			System.Linq.Expressions.Expression<Func<bool>> dontShowAgainExpression,
 			System.Linq.Expressions.Expression<Func<T>> settingExpression = null,
 			string customIconKey = null, DialogType type = DialogType.Confirmation)
 			: this(cancelOptions, confirmValue, denyValue, Accessor<bool>.FromExpression(dontShowAgainExpression),
@@ -223,7 +223,7 @@ namespace TordeLio.Abstractions.Model
 		/// overrides the more generic <see cref="DialogArgs.Type">DialogType</see> setting.</param>
 		/// <param name="type"></param>
 		public SuppressibleConfirmationDialogArgs(DialogCancelOptions cancelOptions,
-			System.Linq.Expressions.Expression<Func<bool>> dontShowAgainExpression = null,
+			System.Linq.Expressions.Expression<Func<bool>> dontShowAgainExpression,
 			System.Linq.Expressions.Expression<Func<bool>> settingExpression = null,
 			string customIconKey = null, DialogType type = DialogType.Confirmation)
 			: base(cancelOptions, true, false, dontShowAgainExpression, settingExpression, customIconKey, type)

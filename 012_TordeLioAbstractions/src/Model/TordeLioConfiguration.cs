@@ -51,10 +51,10 @@ namespace TordeLio.Abstractions.Model
 		/// These caption keys are fixed values and do not use DefaultResourcePrefix or the caption
 		/// suffixes above.
 		/// </summary>
-		public string DefaultYesCaptionResKey { get; set; } = "PritaNix.Yes";
-		public string DefaultNoCaptionResKey { get; set; } = "PritaNix.No";
-		public string DefaultOkCaptionResKey { get; set; } = "PritaNix.Ok";
-		public string DefaultCancelCaptionResKey { get; set; } = "PritaNix.Cancel";
+		public string DefaultYesCaptionResKey { get; set; } = "AbGui.Yes";
+		public string DefaultNoCaptionResKey { get; set; } = "AbGui.No";
+		public string DefaultOkCaptionResKey { get; set; } = "AbGui.Ok";
+		public string DefaultCancelCaptionResKey { get; set; } = "AbGui.Cancel";
 		
         private string _defaultDsCaptionResKey = "TordeLio.DontShowAgain.Caption";
         private string _defaultDsaToolTipResKey = "TordeLio.DontShowAgain.ToolTip";

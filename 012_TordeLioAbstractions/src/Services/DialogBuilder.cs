@@ -63,7 +63,7 @@ namespace TordeLio.Abstractions.Services
 		/// </summary>
 		public static IAlertDialogBuilderTextSourceStage
 			CreateAlert(IDialogService dialogService, DialogType type = DialogType.Neutral) =>
-			new DialogBuilder<bool>(dialogService, type, DialogCallMode.Alert);
+			new DialogBuilder<bool>(dialogService, type, DialogBuilder<bool>.DialogCallMode.Alert);
 
 		/// <summary>
 		/// Creates the builder used to build (generic) confirmation dialogs.

@@ -1,7 +1,7 @@
 using System;
 using AlbeLix.Helpers;
 using TordeLio.Abstractions.Model;
-using LordaNia.Interface;
+using AbLanguage.Interface;
 
 namespace TordeLio.Abstractions.Services;
 
