@@ -59,7 +59,7 @@ namespace EasyLineArt.Services
                     Bitmap outputBitmap = null;
                     Dictionary<int, Color> colorLegend = null;
 
-                    if (options.Mode == ApplicationMode.ColoringPage)
+                    if (options.Mode == OutputMode.ColoringPage)
                     {
                         _log.Info($"Generating coloring page using model style: {options.LineArtModelStyle}");
                         outputBitmap = GenerateColoringPage(sourceBitmap, options, progress, cancellationToken);

@@ -26,7 +26,7 @@ namespace EasyLineArt.Services
             {
                 // Telemetry failures are logged and swallowed, so recording an event never throws
                 // to callers.
-                DrabeRexFacade.AddLocalEventTelemetry(category, action, label, value, nonInteractive: nonInteractive);
+                DrabeRexFacade.AddLocalEventTelemetry(category, action, label, value, eventNonInteraction: nonInteractive);
             }
             catch(Exception ex)
             {

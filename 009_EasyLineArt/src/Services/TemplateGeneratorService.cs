@@ -152,14 +152,13 @@ namespace EasyLineArt.Services
         }
 
         /// <summary>
-        /// Draws one style from the seed. rng.Next(5) returns 0..4, so the default (flower) branch
-        /// is never reached. The chosen generator reseeds from the same seed, which means its first
+        /// Draws one style from the seed; rng.Next(6) returns 0..5, 5 being the flower. The chosen generator reseeds from the same seed, which means its first
         /// random draw repeats the one used for this choice.
         /// </summary>
         private static GeneratedTemplate GenerateMandala( int seed, int size )
         {
             var rng = new System.Random( seed );
-            switch (rng.Next( 5 ))
+            switch (rng.Next( 6 ))
             {
                 case 0:
                     return GenerateLotusMandalaStar( seed, size );
@@ -1069,23 +1068,23 @@ namespace EasyLineArt.Services
         /// Marks every pixel whose 4-neighbours differ from it, and only then writes -1. Writing in
         /// place would feed fresh -1 values into later comparisons and thicken the lines.
         /// Background pixels (0) are skipped, so only the foreground side of a border is outlined.
-        /// The one-pixel image border is never examined, which means edge rows are never outlined.
+        /// Edge pixels compare only with the neighbours that exist.
         /// </summary>
         private static void ApplyOutlines( int[] regionMap, int width, int height )
         {
             var drawOutline = new bool[regionMap.Length];
-            for (var y = 1; y < height - 1; y++)
+            for (var y = 0; y < height; y++)
             {
-                for (var x = 1; x < width - 1; x++)
+                for (var x = 0; x < width; x++)
                 {
                     var idx = y * width + x;
                     var region = regionMap[idx];
                     if (region == 0) continue;
 
-                    if (regionMap[idx - 1] != region ||
-                        regionMap[idx + 1] != region ||
-                        regionMap[idx - width] != region ||
-                        regionMap[idx + width] != region)
+                    if ((x > 0 && regionMap[idx - 1] != region) ||
+                        (x < width - 1 && regionMap[idx + 1] != region) ||
+                        (y > 0 && regionMap[idx - width] != region) ||
+                        (y < height - 1 && regionMap[idx + width] != region))
                     {
                         drawOutline[idx] = true;
                     }

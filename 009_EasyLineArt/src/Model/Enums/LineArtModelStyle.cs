@@ -7,5 +7,6 @@ public enum LineArtModelStyle
 {
     Contour,
     Opaque,
-    Anime
+    Anime,
+    Original
 }

@@ -80,8 +80,7 @@ namespace EasyLineArt.ViewModel.ViewModels
             ClearImageCommand = new RelayCommand(_ => ClearImage(), _ => HasImage);
 
             _messageHub.Subscribe<ShowIntroductionMessage>(msg => ShowIntroduction = msg.ForceShow);
-            // Continue republishes ImageSelectedMessage, which comes back here; SetProperty then
-            // sees an unchanged path and stops the loop.
+            // Keeps the path in step with images chosen in other views, without continuing again.
             _messageHub.Subscribe<ImageSelectedMessage>(msg => ImageSelectedChanged(msg.ImagePath));
             _messageHub.Subscribe<UpdateProBadgeVisibility>(msg => UpdateProBadge());
         }
@@ -188,7 +187,11 @@ namespace EasyLineArt.ViewModel.ViewModels
 
         private void ImageSelectedChanged(string imagePath)
         {
-            DroppedImagePath = imagePath;
+            // Bypasses the setter: its Continue would publish the message a second time.
+            if (SetProperty(ref _droppedImagePath, imagePath))
+            {
+                InvokePropertyChanged(nameof(HasImage));
+            }
         }
 
         private void UpdateProBadge()

@@ -1,5 +1,4 @@
 using AlbeLix.Commands;
-using AlbeLix.Enums;
 using AlbeLix.Helpers;
 using AlbeLix.ViewModels;
 using MinoDor.Helpers;
@@ -9,7 +8,6 @@ using TordeLio.BeldaTor.Autofac.Services.Factories;
 using AbLanguage.Interface;
 using AbLanguage.Model;
 using CytaLin.Commons.Interfaces;
-using PrinoTia.ViewModels;
 using Easy.MessageHub;
 using EasyLineArt.Helpers;
 using EasyLineArt.Interfaces;
@@ -17,8 +15,6 @@ using EasyLineArt.Model;
 using EasyLineArt.Model.Enums;
 using EasyLineArt.Model.ImageProcessing;
 using EasyLineArt.Model.Messages;
-using EasyLineArt.ViewModel.Controls;
-using EasyLineArt.Workflow.Params;
 using Microsoft.Win32;
 using System;
 using System.IO;
@@ -32,7 +28,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
 using EasyLineArt.View.Controls;
-using EasyLineArt.ViewModel.Controls.Buttons;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using PrintDialog = System.Windows.Controls.PrintDialog;
 
@@ -265,6 +260,7 @@ namespace EasyLineArt.ViewModel.ViewModels
         public ICommand SaveAsJpgCommand { get; }
         public ICommand PrintCommand { get; }
         public ICommand CancelCommand { get; }
+        public ICommand ColorInPatternCommand { get; }
 
         /// <summary>
         /// Message subscriptions and the language handler are wired here and never removed, so this
@@ -286,6 +282,15 @@ namespace EasyLineArt.ViewModel.ViewModels
             SaveAsJpgCommand = new RelayCommand(SaveAsJpg, _ => PreviewImage != null);
             PrintCommand = new RelayCommand(Print, _ => PreviewImage != null);
             CancelCommand = new RelayCommand(Cancel, _ => IsProcessing);
+            // Only an image already converted (and counted) here is handed to the Pattern view for
+            // colouring, so this never spends a conversion of its own.
+            ColorInPatternCommand = new RelayCommand(_ => _messageHub.Publish(new StartProcessingMessage(new ProcessingOptions(_selectedLineArtModelStyleOption)
+            {
+                SourceImagePath = _sourceImagePath,
+                Mode = OutputMode.PaintByNumbers,
+                ColorCount = ColorCount,
+                LineArtModelStyle = _selectedLineArtModelStyleOption.LineArtModelStyle
+            })), _ => IsPaintByNumbersMode && !IsProcessing && HasImage && _sourceImagePath == _lastProcessedImagePath && _selectedLineArtModelStyleOption != null);
             _lastResetDate = _appSettings.LastLimitResetDate;
             _generationCountThisWeek = _appSettings.CurrentGenerationCount;
 

@@ -29,9 +29,10 @@ namespace EasyLineArt.ViewModel.ViewModels
             set
             {
                 // The selection is refused outright in restricted builds, so SelectedView keeps
-                // its previous value and the buy screen is shown instead.
+                // its previous value, the view is told so, and the buy screen is shown instead.
                 if (value == MainWindowView.LiveMirror && EasyLineArt.Model.RestrictedFeatureLimits.IsRestrictedBuild)
                 {
+                    InvokePropertyChanged(nameof(SelectedView));
                     PublishBuyScreenOncePerUiCycle();
                     return;
                 }

@@ -25,7 +25,7 @@ using EasyLineArt.Model;
 using EasyLineArt.Model.Enums;
 using EasyLineArt.Model.ImageProcessing;
 using EasyLineArt.Model.Messages;
-using EasyLineArt.Model.Snapshot;
+using static EasyLineArt.Model.Snapshot;
 using Microsoft.Win32;
 using MessageBox = System.Windows.MessageBox;
 using Size = System.Windows.Size;
@@ -96,6 +96,7 @@ namespace EasyLineArt.ViewModel.ViewModels
                 _regionColors.Clear();
                 _originalOutputImage = msg.Result.OutputImage;
                 PreviewImage = msg.Result.OutputImage;
+                _currentTemplate = await _templateGenerator.BuildTemplateFromImageAsync(msg.Result.OutputImage);
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     LegendEntries.Clear();
@@ -423,11 +424,6 @@ namespace EasyLineArt.ViewModel.ViewModels
             if (PreviewImage == null)
                 return;
             _telemetryService.RecordEvent("pattern", _saveImage, null, 0, false);
-            if (Overlays.Any())
-            {
-                PreviewImage = _processingService.AddTextOverlay(PreviewImage, Overlays);
-            }
-            Overlays.Clear();
             var dlg = new SaveFileDialog
             {
                 Title = _language.GetTranslation("EasyLineArt.Button.Save"),
@@ -436,6 +432,11 @@ namespace EasyLineArt.ViewModel.ViewModels
             };
             if (dlg.ShowDialog() != true)
                 return;
+            if (Overlays.Any())
+            {
+                PreviewImage = _processingService.AddTextOverlay(PreviewImage, Overlays);
+            }
+            Overlays.Clear();
             var isJpg = dlg.FileName.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) ||
                         dlg.FileName.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase);
             var exportBitmap = BuildExportBitmap(IncludeLegendInExport);
@@ -460,14 +461,14 @@ namespace EasyLineArt.ViewModel.ViewModels
             if (PreviewImage == null)
                 return;
             _telemetryService.RecordEvent("pattern", _printImage, null, 0, false);
+            var pd = new System.Windows.Controls.PrintDialog();
+            if (pd.ShowDialog() != true)
+                return;
             if (Overlays.Any())
             {
                 PreviewImage = _processingService.AddTextOverlay(PreviewImage, Overlays);
             }
             Overlays.Clear();
-            var pd = new System.Windows.Controls.PrintDialog();
-            if (pd.ShowDialog() != true)
-                return;
             var exportBitmap = BuildExportBitmap(IncludeLegendInExport);
             if (exportBitmap is null)
                 return;
