@@ -84,7 +84,7 @@ namespace PrinoTia
 
         public static ApplicationType ApplicationType => _registrationManager?.ApplicationType ?? ApplicationType.Single;
 
-        public static void Compose(AppInformation appInformation, ICytaLin log, ILanguage language, PrinoTiaType registrationType, string localRegistrationPath = "", CynoRiaConfiguration? configuration = null, OnlineCheckConfiguration? onlineCheckConfiguration = null, HttpClient httpClient = null, ISettings settings = null)
+        public static void Compose(AppInformation appInformation, ICytaLin log, ILanguage language, PrinoTiaType registrationType = PrinoTiaType.Normal, string localRegistrationPath = "", CynoRiaConfiguration? configuration = null, OnlineCheckConfiguration? onlineCheckConfiguration = null, HttpClient httpClient = null, ISettings settings = null)
         {
             lock (_lockObject)
             {
@@ -123,8 +123,8 @@ namespace PrinoTia
                 }
 
                 _unlockKeyValidationProvider = new UnlockKeyValidationProvider();
-                _remoteLicenseService = new RemoteLicenseService(_log, new RemoteLicenseEndpoint(_remoteLicenseHost, _licenseToken));
-                _remoteRegistrationService = new RemoteRegistrationService(_log, new RemoteRegistrationEndpoint(_alnetorDataHubHost, _registrationToken));
+                _remoteLicenseService = new RemoteLicenseService(_log, new RemoteLicenseEndpoint(RemoteHostSetting.Resolve(_remoteLicenseHost), _licenseToken));
+                _remoteRegistrationService = new RemoteRegistrationService(_log, new RemoteRegistrationEndpoint(RemoteHostSetting.Resolve(_alnetorDataHubHost), _registrationToken));
                 _emailValidationProvider = new EmailValidationProvider(_log, options => new LookupClient(options));
                 _registrationManager = new RegistrationManager(
                     _remoteLicenseService,
@@ -233,9 +233,9 @@ namespace PrinoTia
                 // appears.
                 var status = await _registrationViewModel.Register(_cultureInfo, _forceShowRegistration || forceLoginFirstStartWindow);
                 _forceShowRegistration = false;
-                // Unregistered and Expired skip the dialog and are returned as is; every other
+                // Registered and Expired skip the dialog and are returned as is; every other
                 // status shows the modal window and then re-reads the status.
-                if (status != RegistrationStatus.Unregistered && status != RegistrationStatus.Expired)
+                if (status != RegistrationStatus.Registered && status != RegistrationStatus.Expired)
                 {
                     ShowRegistrationWindowDialog();
                     if (forceLoginFirstStartWindow)

@@ -7,9 +7,9 @@
 using System;
 using System.Collections.Generic;
 using AlbeLix.ViewModels;
-using LordaNia;
-using LordaNia.Interface;
-using LordaNia.Model;
+using AbLanguage;
+using AbLanguage.Interface;
+using AbLanguage.Model;
 
 namespace PrinoTia.ViewModel
 {

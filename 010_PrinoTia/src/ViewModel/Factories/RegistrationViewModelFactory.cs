@@ -23,7 +23,7 @@ using PrinoTia.ViewModel.ViewModels.Normal.Pages;
 using AlbeLix.Helpers;
 using AlbeLix.Interfaces;
 using AlbeLix.Models;
-using LordaNia.Interface;
+using AbLanguage.Interface;
 using CytaLin.Commons.Interfaces;
 
 

@@ -2,7 +2,7 @@
  * Drives the online registration form: it holds the email, name and terms fields, validates the
  * email as it is typed and enables the request command only when the form is complete. A request
  * shows a wait page, builds or updates the User and asks the registration manager to register
- * online. On any status other than Success it sends an activation link instead. Every outcome goes
+ * online. On any status other than Registered it sends an activation link instead. Every outcome goes
  * to the rest of the dialog as a named mediator message, such as "ShowSuccessView" or
  * "ShowFatalErrorView", so page changes happen in whatever handles those names. Subclasses can
  * override EvaluateStatus, StartRegistration and ClearForm.
@@ -10,9 +10,9 @@
 using AlbeLix.Commands;
 using AlbeLix.Helpers;
 using AlbeLix.Models;
-using LordaNia;
-using LordaNia.Interface;
-using LordaNia.Model;
+using AbLanguage;
+using AbLanguage.Interface;
+using AbLanguage.Model;
 using CytaLin.Commons.Interfaces;
 using PrinoTia.Model.Enums;
 using PrinoTia.Model.Interfaces;
@@ -154,10 +154,10 @@ namespace PrinoTia.ViewModel.ViewModels
       }
 
       /// <summary>
-      /// Looks up the translation under the key held in bk and puts the application title in its
+      /// Looks up the translation under _introductionTranslationKey and puts the application title in its
       /// first format placeholder.
       /// </summary>
-      public string Introduction => string.Format(_language.GetTranslation(bk), _appInformation.Title);
+      public string Introduction => string.Format(_language.GetTranslation(_introductionTranslationKey), _appInformation.Title);
 
       public ICommand RequestRegistrationCommand { get; }
       public ICommand OpenUrlCommand { get; }
@@ -171,7 +171,7 @@ namespace PrinoTia.ViewModel.ViewModels
       public bool IsBackToLoginOnlineRegistrationVisible =>
          _appInformation.Features.LoginEnabled;
 
-      protected string bk = "PrinoTia.Introduction";
+      protected virtual string _introductionTranslationKey => "PrinoTia.Introduction";
 
       protected OnlineRegistrationBaseViewModel(IRegistrationManager registrationManager, IEmailValidationProvider emailValidationProvider, IMediator mediator, ICytaLin log, AppInformation appInformation, ILanguage language) : base(language)
       {
@@ -324,10 +324,10 @@ namespace PrinoTia.ViewModel.ViewModels
             
             switch (status)
             {
-               case RegistrationStatus.Success:
+               case RegistrationStatus.Registered:
                   _mediator.NotifyColleagues("ShowSuccessView");
                   break;
-               // Every status other than Success falls back to sending an activation link.
+               // Every status other than Registered falls back to sending an activation link.
                default:
                   await SendActivationLinkAndHandleResponseAsync(_cancellationTokenSource.Token);
                   break;

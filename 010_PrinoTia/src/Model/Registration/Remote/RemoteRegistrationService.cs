@@ -1,8 +1,8 @@
 /*
  * Talks to the registration service for two operations: checking whether an e-mail address is an
  * enabled newsletter subscriber (GET) and asking for an activation e-mail (POST). Each public
- * method checks its input, builds a RemoteEndpointRequest with the shared access token and a
- * user-agent header, awaits the injected endpoint and hands the response to a private parser. The
+ * method checks its input, builds a RemoteEndpointRequest with a user-agent header (the endpoint
+ * adds the access token), awaits the injected endpoint and hands the response to a private parser. The
  * newsletter parser maps status codes straight to statuses. The activation parser sends 201, 400,
  * 403 and 429 to meta parsers that deserialize the JSON meta and share ParseBaseMeta for
  * structural checks. Every path ends in a result object, never null.
@@ -41,11 +41,6 @@ namespace PrinoTia.Model.Registration.Remote
         internal const string _routeSendActivationLink = @"/registrations";
 
         /// <summary>
-        /// Sent as the access token on both requests; a 403 reply maps to an InvalidAccessToken
-        /// status.
-        /// </summary>
-        private const string _registrationAccessToken = "REGISTRATION_ACCESS_TOKEN_PLACEHOLDER";
-        /// <summary>
         /// Shared by the four meta parsers as the Message when the response carries no meta text at
         /// all.
         /// </summary>
@@ -67,7 +62,7 @@ namespace PrinoTia.Model.Registration.Remote
             if (appInformation != null) // optional to be in info -> we are in PrinoTia
                 headers.Add("x-abs-useragent", UserAgentHelper.CreateUserAgentHeaderValue(appInformation));
 
-            var remote = new RemoteEndpointRequest(string.Format(_routeUserInNewsletter, ApplyEncoding(eMail)), null, _registrationAccessToken, headers);
+            var remote = new RemoteEndpointRequest(string.Format(_routeUserInNewsletter, ApplyEncoding(eMail)), null, null, headers);
             var response = await _remoteRegistrationEndpoint.Request(_log, remote, RemoteRequestType.Get);
             var newsletterUserResponse = ParseIsUserInNewsletterResponse(response);
 
@@ -86,7 +81,7 @@ namespace PrinoTia.Model.Registration.Remote
 
             var parameters = BuildParameters(user, appInformation, cultureInfo);
             var headers = new Dictionary<string, string>() { { "x-abs-useragent", UserAgentHelper.CreateUserAgentHeaderValue(appInformation) } };
-            var remote = new RemoteEndpointRequest(_routeSendActivationLink, parameters, _registrationAccessToken, headers);
+            var remote = new RemoteEndpointRequest(_routeSendActivationLink, parameters, null, headers);
             var response = await _remoteRegistrationEndpoint.Request(_log, remote, RemoteRequestType.Post);
             var activationLinkResponse = ParseSendActivationLinkResponse(response);
 

@@ -9,7 +9,6 @@ using CytaLin.Commons.Interfaces;
 using PrinoTia.Model.Interfaces;
 using PrinoTia.Model.Registration.Enums;
 using PrinoTia.Model.Registration.Remote.Enums;
-using PrinoTia.Model.Registration.Remote.Exceptions;
 using PrinoTia.ViewModel.Interfaces;
 using PrinoTia.ViewModel.Mediator.Interfaces;
 using PrinoTia.ViewModel.ViewModels.License.Pages;

@@ -3,8 +3,6 @@ namespace PrinoTia.View.Views.Normal.Pages
     using System.Diagnostics.CodeAnalysis;
     using System.Windows.Controls;
 
-    using LordaNia;
-    using CytaLin.Commons.Logger;
 
     using PrinoTia.ViewModel.Interfaces.Pages;
 

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using AlbeLix.Helpers;
 using AlbeLix.Models;
-using LordaNia.Interface;
+using AbLanguage.Interface;
 using CytaLin.Commons.Interfaces;
 using PrinoTia.Model.Interfaces;
 using PrinoTia.Model.Providers.Interfaces;
@@ -24,11 +24,7 @@ namespace PrinoTia.ViewModel.ViewModels.License.Pages
     {
         #region Variables
 
-        /// <summary>
-        /// `new` only hides the base member. Base-class code that reads _introductionTranslationKey
-        /// still sees the base value.
-        /// </summary>
-        protected new string _introductionTranslationKey => "PrinoTia.LicenseIntroduction";
+        protected override string _introductionTranslationKey => "PrinoTia.LicenseIntroduction";
         private bool _showErrorMessage = false;
 
         private string _errorMessage;

@@ -19,11 +19,7 @@ namespace PrinoTia.ViewModel.ViewModels.MelvaLio.Pages
     /// </summary>
     public sealed class DrariLorViewModel : OnlineRegistrationViewModel
     {
-        /// <summary>
-        /// Being a new member, not an override, this key is only used where code reads it through
-        /// this type.
-        /// </summary>
-        protected string _introductionTranslationKey => "PrinoTia.MutIntroduction";
+        protected override string _introductionTranslationKey => "PrinoTia.MutIntroduction";
 
         public DrariLorViewModel(IRegistrationManager registrationManager,
             IEmailValidationProvider emailValidationProvider,

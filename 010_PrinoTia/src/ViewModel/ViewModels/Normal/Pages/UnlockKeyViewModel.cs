@@ -115,7 +115,7 @@ namespace PrinoTia.ViewModel.ViewModels.Normal.Pages
         {
             return Task.Factory.StartNew(() =>
             {
-                _registrationManager.RegisterProgramOffline(_appInformation);
+                _registrationManager.RegisterProgramOffline(_appInformation, UnlockCode);
                 // Success is announced only after the offline registration call returns without
                 // throwing.
                 _mediator.NotifyColleagues("ShowSuccessView"); ;

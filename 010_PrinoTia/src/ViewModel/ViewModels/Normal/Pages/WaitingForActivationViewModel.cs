@@ -124,9 +124,7 @@ namespace PrinoTia.ViewModel.ViewModels.Normal.Pages
             try
             {
                 _cancellationTokenSource?.Cancel();
-                // The resend timer is disposed rather than stopped, so it cannot be restarted on
-                // this instance.
-                _timer.Dispose();
+                _timer.Stop();
             }
             catch (ObjectDisposedException)
             {

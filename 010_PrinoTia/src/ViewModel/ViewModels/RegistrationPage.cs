@@ -4,7 +4,7 @@ namespace PrinoTia.ViewModel.ViewModels
     /// Names of the registration pages. The registration view model's SelectedView holds a plain
     /// string, so a value outside this list names no page.
     /// </summary>
-    public static class RegistrationView
+    public static class RegistrationPage
     {
         public const string ErrorView = "ErrorView";
         public const string LoginOnlineRegistrationView = "LoginOnlineRegistrationView";

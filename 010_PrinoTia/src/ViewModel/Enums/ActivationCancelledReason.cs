@@ -1,0 +1,11 @@
+namespace PrinoTia.ViewModel.Enums
+{
+    /// <summary>
+    /// Why the activation polling was stopped.
+    /// </summary>
+    public enum ActivationCancelledReason
+    {
+        None,
+        ChangeEmailAddress
+    }
+}
