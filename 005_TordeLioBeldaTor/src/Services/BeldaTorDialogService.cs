@@ -10,7 +10,7 @@ using TordeLio.Abstractions.Model;
 using TordeLio.Abstractions.Model.Enums;
 using TordeLio.Abstractions.Services;
 using TordeLio.BeldaTor.ViewModel.ViewModels;
-using PritaNix.Controls.Dialogs.BeldaTor.Interfaces;
+using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
 using CytaLin.Commons.Interfaces;
 
 namespace TordeLio.BeldaTor.Services
@@ -58,7 +58,7 @@ namespace TordeLio.BeldaTor.Services
             var cancelOptions = args is ICancellableDialogArgs cancellable
                 ? cancellable.CancelOptions
                 : DialogCancelOptions.None;
-            var buttons = cancelOptions.HasFlag(DialogCancelOptions.CancelButton)
+            var buttons = cancelOptions.HasFlag(DialogCancelOptions.Cancel)
                 ? MessageBoxButton.OKCancel
                 : MessageBoxButton.OK;
             
@@ -108,14 +108,14 @@ namespace TordeLio.BeldaTor.Services
                     return settingAccessor?.Get();
             }
             
-            var buttons = confirmationArgs.CancelOptions.HasFlag(DialogCancelOptions.CancelButton)
+            var buttons = confirmationArgs.CancelOptions.HasFlag(DialogCancelOptions.Cancel)
                 ? MessageBoxButton.YesNoCancel
                 : MessageBoxButton.YesNo;
             
             /* ----- Dialog ausführung ----- */
             var (result, dontShowAgain) = await ShowMessageBoxAsync(texts, buttons, defaultResult, confirmationArgs);
 
-            T? finalValue;
+            T finalValue;
             switch (result)
             {
                 case MessageBoxResult.OK:
@@ -155,7 +155,7 @@ namespace TordeLio.BeldaTor.Services
                 return MessageBoxResult.Yes;
             if (comparer.Equals(x,confirmationArgs.DenyValue))
                 return MessageBoxResult.No;
-            return confirmationArgs.CancelOptions.HasFlag(DialogCancelOptions.CancelButton) 
+            return confirmationArgs.CancelOptions.HasFlag(DialogCancelOptions.Cancel) 
                 ? MessageBoxResult.Cancel 
                 : MessageBoxResult.None;
         }
@@ -171,7 +171,7 @@ namespace TordeLio.BeldaTor.Services
             // The checkbox appears only when there is an accessor to store it in.
             var displayDontShowAgain = dialogArgs is ISuppressibleDialogArgs { DontShowAgainAccessor: not null };
             var displayCloseButton = dialogArgs is ICancellableDialogArgs cancellableArgs
-                && cancellableArgs.CancelOptions.HasFlag(DialogCancelOptions.CloseButton); 
+                && cancellableArgs.CancelOptions.HasFlag(DialogCancelOptions.Close); 
             var viewModel = new GeneralDialogViewModel(
                 texts,
                 buttons,
@@ -190,7 +190,7 @@ namespace TordeLio.BeldaTor.Services
         {                                                               
             // An icon key from the args wins over the configured key for the dialog type; a
             // missing key or a resource that is not a DataTemplate gives no icon.
-            string? iconKey = (args as ICustomIconDialogArgs)?.CustomIconKey ?? _config.GetIconKey(args?.Type ?? DialogType.Message);
+            string? iconKey = (args as ICustomIconDialogArgs)?.CustomIconKey ?? _config.GetIconKey(args?.Type ?? DialogType.Neutral);
             if (iconKey == null)                                             
                 return null;                                                
             return _resourceProvider.FindResource(iconKey) as DataTemplate;

@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using TordeLio.Abstractions.Interfaces;
-using PritaNix.Controls.Dialogs.BeldaTor;
+using AbGui.Controls.Dialogs.AbMessageBox;
 
 namespace TordeLio.BeldaTor.Services
 {
     public sealed class BeldaTorPresenter : IMessageBoxPresenter
     {
         /// <remarks>
-        /// The BeldaTor class is located in another library (PritaNix) that incorporates TordeLio.
+        /// The AbMessageBox class is located in another library (AbGui) that incorporates TordeLio.
         /// Because of this, we cannot unit-test the method in the current TordeLio library.
         /// The method would fail with the exception: System.Windows.Application.Current is null!
         /// </remarks>
@@ -24,7 +24,7 @@ namespace TordeLio.BeldaTor.Services
                 throw new ArgumentException("Custom content must be a UserControl", nameof(customContent));
             // The supplied control is shown as the whole dialog; the button argument is OK and the
             // other options are left null or fixed.
-            var task = PritaNix.Controls.Dialogs.BeldaTor.BeldaTor.ShowInternalAsync(
+            var task = AbGui.Controls.Dialogs.AbMessageBox.AbMessageBox.ShowInternalAsync(
                 content,
                 null, 
                 MessageBoxButton.OK,

@@ -4,7 +4,7 @@ using AlbeLix.Commands;
 using AlbeLix.ViewModels;
 using TordeLio.Abstractions.Extensions;
 using TordeLio.Abstractions.Model;
-using PritaNix.Controls.Dialogs.BeldaTor.Interfaces;
+using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
 
 namespace TordeLio.BeldaTor.ViewModel.ViewModels
 {
@@ -12,7 +12,7 @@ namespace TordeLio.BeldaTor.ViewModel.ViewModels
     /// Builds the state for one dialog: which buttons show, which is default, and what each click
     /// reports through ButtonClicked.
     /// </summary>
-    public sealed class GeneralDialogViewModel : BaseViewModel, IBeldaTorResultCommand, IDialogResultProvider<bool>
+    public sealed class GeneralDialogViewModel : BaseViewModel, IAbMessageBoxResultCommand, IDialogResultProvider<bool>
     {                                                               
 
         public DialogTexts Texts { get; }
