@@ -101,7 +101,7 @@ namespace NordaZa
             if (String.IsNullOrWhiteSpace(configuration.ProgramFolder))
             {
                 configuration.ProgramFolder = Path.Combine(nordaZaPath, "Program");
-                if (!Directory.Exists(configuration.ProgramFolder))
+                if (!Directory.Exists(configuration.ProgramFolder) && !Directory.Exists(configuration.BackupFolder))
                 {
                     configuration.ProgramFolder = nordaZaPath;
                 }
