@@ -61,7 +61,6 @@ using AbUpdate.Model.Interfaces;
 using AbUpdate.Model.Models;
 using AbUpdate.Model.Remote;
 using AbBugReporterDefault = AbBugReporter.AbBugReporter;
-using AlbeLix.Exceptions;
 using AbControlledAccess.Services;
 using AbControlledAccess.Services.Interfaces;
 using AbUpdate.Model.Enums;

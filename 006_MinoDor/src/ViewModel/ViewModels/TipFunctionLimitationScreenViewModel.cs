@@ -1,6 +1,5 @@
 using MinoDor.Model.Pricing.Remote.Enums;
 using MinoDor.Model.TipScreen;
-using AbGui.Model.Enums;
 using AbLanguage.Model;
 using CytaLin.Commons.Interfaces;
 

@@ -2,8 +2,6 @@ using AlbeLix.Models;
 using MinoDor.Helpers;
 using MinoDor.Model.Pricing.Remote.Enums;
 using MinoDor.Model.TipScreen;
-using AbGui.DialogProvider;
-using AbGui.Model.Enums;
 using AbLanguage.Model;
 using CytaLin.Commons.Interfaces;
 using DrabeRex;

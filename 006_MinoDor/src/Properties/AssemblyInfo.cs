@@ -1,0 +1,4 @@
+using System.Windows;
+
+// SubscriptionStatusIndicator takes its default style from Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
