@@ -29,27 +29,32 @@ namespace NordaZa.UpdateRoutines
         public void ApplyUpdate()
         {
             string payload = Directory.GetFiles(_config.DownloadFolder, "*.zip").First();
-            if (Directory.Exists(_config.ProgramFolder))
-            {
-                if (Directory.Exists(_config.BackupFolder))
-                {
-                    Directory.Delete(_config.BackupFolder, true);
-                }
-                Directory.Move(_config.ProgramFolder, _config.BackupFolder);
-            }
-
+            bool programMoved = false;
             try
             {
+                if (Directory.Exists(_config.ProgramFolder))
+                {
+                    if (Directory.Exists(_config.BackupFolder))
+                    {
+                        Directory.Delete(_config.BackupFolder, true);
+                    }
+                    Directory.Move(_config.ProgramFolder, _config.BackupFolder);
+                    programMoved = true;
+                }
                 ZipFile.ExtractToDirectory(payload, _config.ProgramFolder);
             }
             catch (Exception)
             {
-                // Backup stays and Program is gone, so the next start reverts.
-                if (Directory.Exists(_config.ProgramFolder))
+                // Program untouched (e.g. locked): the update is tried again at the next start.
+                // Otherwise Backup stays and Program is gone, so the next start reverts.
+                if (programMoved)
                 {
-                    Directory.Delete(_config.ProgramFolder, true);
+                    if (Directory.Exists(_config.ProgramFolder))
+                    {
+                        Directory.Delete(_config.ProgramFolder, true);
+                    }
+                    EmptyDownloadFolder();
                 }
-                EmptyDownloadFolder();
                 return;
             }
 
