@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 
+using Xunit;
+
+// Tests share the process-wide log4net repository, the appSettings and the stand-in port: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>
