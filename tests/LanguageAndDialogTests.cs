@@ -60,7 +60,8 @@ namespace Tests
             Assert.Equal(new[] { "de-DE", "en-US" }, language.Languages.Select(l => l.LanguageName).ToArray());
             Assert.Equal("en-US", language.SelectedLanguage.LanguageName);
             Assert.Equal("Yes", language.GetTranslation("AbGui.Yes"));
-            Assert.Equal("Don't show this again", language.GetTranslation("TordeLio", "DontShowAgain.Caption"));
+            Assert.Equal("Don't show this again", language.GetTranslation("TordeLio", "TordeLio.DontShowAgain.Caption"));
+            Assert.Equal(string.Empty, language.GetTranslation("AbGui", "TordeLio.DontShowAgain.Caption"));
             Assert.Equal(string.Empty, language.GetTranslation("No.Such.Key"));
             Assert.Equal(string.Empty, language.GetTranslation(null));
             Assert.False(language.IsGermanSelected);

@@ -22,6 +22,7 @@ namespace AbLanguage
 
         private readonly ICytaLin _log;
         private Dictionary<string, string> _translations = new Dictionary<string, string>();
+        private Dictionary<string, Dictionary<string, string>> _modules = new Dictionary<string, Dictionary<string, string>>();
 
         /// <param name="name">The language to select (culture name as stored in the settings); null selects the system's language.</param>
         public Language(string name, ICytaLin log)
@@ -64,9 +65,14 @@ namespace AbLanguage
         public event Action<LanguageMeta> LanguageChanged;
         public event Action<LanguageMeta> InitializationFinished;
 
-        public string GetTranslation(string key)
+        public string GetTranslation(string key) => Translate(_translations, key);
+
+        public string GetTranslation(string module, string key)
+            => Translate(module != null && _modules.TryGetValue(module, out var translations) ? translations : null, key);
+
+        private string Translate(Dictionary<string, string> translations, string key)
         {
-            if (key != null && _translations.TryGetValue(key, out var text))
+            if (key != null && translations != null && translations.TryGetValue(key, out var text))
             {
                 return text;
             }
@@ -75,16 +81,17 @@ namespace AbLanguage
             return string.Empty;
         }
 
-        public string GetTranslation(string module, string key) => GetTranslation(module + "." + key);
-
         public void SetLanguage(LanguageMeta language)
         {
             var translations = new Dictionary<string, string>();
+            var modules = new Dictionary<string, Dictionary<string, string>>();
             foreach (var file in Directory.GetFiles(language.FilePath, "*.json").OrderBy(f => f, StringComparer.Ordinal))
             {
                 try
                 {
-                    foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)))
+                    var module = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file));
+                    modules[Path.GetFileNameWithoutExtension(file)] = module;
+                    foreach (var pair in module)
                     {
                         translations[pair.Key] = pair.Value;
                     }
@@ -96,6 +103,7 @@ namespace AbLanguage
             }
 
             _translations = translations;
+            _modules = modules;
             SelectedLanguage = language;
 
             // WPF is only loaded in the application; elsewhere (tests under Mono) there are no resources to fill.

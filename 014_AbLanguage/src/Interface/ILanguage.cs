@@ -19,7 +19,7 @@ namespace AbLanguage.Interface
         /// <summary>Returns the text for the key, or an empty string when the key is null or unknown.</summary>
         string GetTranslation(string key);
 
-        /// <summary>Returns the text for the key <c>module + "." + key</c>.</summary>
+        /// <summary>Returns the text for the key from the module's own language file (<c>module.json</c>).</summary>
         string GetTranslation(string module, string key);
 
         void SetLanguage(LanguageMeta language);
