@@ -87,7 +87,7 @@ namespace CynoRia
 
                 // The services are built by factories because each needs the manager, which does
                 // not exist until this constructor runs.
-                _loginManager = new CynoRiaManager(
+                var loginManager = new CynoRiaManager(
                     _log,
                     localLoginService,
                     internetHelper,
@@ -96,6 +96,8 @@ namespace CynoRia
                     licenseServiceFactory: (lm, ats) =>
                         new LicenseService(lm, configuration.LicenseHttpClient, ats,
                             internetHelper, configuration, _log), appInformation);
+                loginManager.ConnectionStateChanged += state => ConnectionStateChanged?.Invoke(state);
+                _loginManager = loginManager;
 
                 // Set last so that CheckComposed never passes while _loginManager is still null.
                 _isComposed = true;

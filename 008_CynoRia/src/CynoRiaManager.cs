@@ -21,8 +21,8 @@ namespace CynoRia
     public sealed class CynoRiaManager : ICynoRiaManager, IDisposable, ICynoRiaManagerInternal
     {
         private const string _forgotPasswordUrl = @"https://www.obrotia.de/account/forgotpassword";
-        private const string _checkloginAvailabilityUrl = @"https://login-api.obrotia.de/checkAvailability";
-        private const string _checkLicenseAvailabilityUrl = "https://program-api.obrotia.de/checkAvailability";
+        private static readonly string _checkloginAvailabilityUrl = RemoteHostSetting.Resolve(@"https://login-api.obrotia.de/checkAvailability");
+        private static readonly string _checkLicenseAvailabilityUrl = RemoteHostSetting.Resolve("https://program-api.obrotia.de/checkAvailability");
 
         private readonly ICytaLin _log;
         private readonly ILocalLoginService _localLoginService;
@@ -38,6 +38,8 @@ namespace CynoRia
         public delegate IAuthTokenService AuthTokenServiceFactory(ICynoRiaManager loginManager);
         public delegate ILicenseService LicenseServiceFactory(ICynoRiaManager loginManager, IAuthTokenService authTokenService);
 
+        internal event Action<ConnectionState> ConnectionStateChanged;
+
         public ConnectionState CurrentConnectionState
         {
             get => _currentConnectionState;
@@ -48,6 +50,7 @@ namespace CynoRia
                 {
                     _currentConnectionState = value;
                     _loginEventHandler?.OnConnectionStateChanged(value);
+                    ConnectionStateChanged?.Invoke(value);
                 }
             }
         }
@@ -222,7 +225,8 @@ namespace CynoRia
 
         public void SaveSubscriptionData(SubscriptionData data, string refreshToken = null)
         {
-            var loginData = new LocalLoginInformation(_config.AppId, data, refreshToken);
+            // Without a new refresh token the stored one is kept.
+            var loginData = new LocalLoginInformation(_config.AppId, data, refreshToken ?? _localLoginService.GetLoginInformation(_config.AppId)?.RefreshToken);
             _localLoginService.StoreLoginInformation(loginData);
         }
 
@@ -243,9 +247,9 @@ namespace CynoRia
         public async Task<bool> IsAuthAPIAvailable()
         {
             // Checks both the login and the license availability endpoints. Only the
-            // ServerAvailable flag counts; internet access alone does not.
+            // Online flag counts; internet access alone does not.
             OnlineStatus internetAvailability = await _internetHelper.CheckServiceStatus(false, null, _checkloginAvailabilityUrl, _checkLicenseAvailabilityUrl);
-            if (internetAvailability.HasFlag(OnlineStatus.ServerAvailable))
+            if (internetAvailability.HasFlag(OnlineStatus.Online))
             {
                 return true;
             }

@@ -11,5 +11,6 @@ public enum ConnectionState
     Connected,
     Disconnected,
     NoSubscription,
-    Offline
+    Offline,
+    Uninitialized
 }

@@ -14,5 +14,9 @@ public enum LoginResult
     NoCredentials,
     NoNetwork,
     NoSubscription,
-    UnknownError
+    UnknownError,
+    IncorrectCredentials = WrongCredentials,
+    Expired = ExpiredSubscription,
+    NotPremium = NoSubscription,
+    Error = UnknownError
 }
