@@ -114,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task LicenseActivation_Refused_ShowsTheMessage_AndLeavesTheProgramUnregistered()
+        public async Task LicenseForm_ShowsItsIntroduction_RefusedActivationShowsTheMessage_AndLeavesTheProgramUnregistered()
         {
             using var s = new Setup(liteRegistration: false);
             var registration = new LicenseRegistrationViewModel(s.App, s.Log, s.Mediator, s.Manager);
@@ -124,6 +124,8 @@ namespace Tests
             form.TermsAccepted = true;
             await form.RequestRegistration();
 
+            Assert.NotEqual(s.Language.GetTranslation("PrinoTia.Introduction"), s.Language.GetTranslation("PrinoTia.LicenseIntroduction"));
+            Assert.Equal(string.Format(s.Language.GetTranslation("PrinoTia.LicenseIntroduction"), s.App.Title), form.Introduction);
             Assert.True(form.ShowErrorMessage);
             Assert.Equal("OnlineRegistrationView", registration.SelectedView);
             Assert.Equal(0, s.Manager.GetDaysUntilLicenseExpires(s.App));
