@@ -3,8 +3,6 @@ using AlbeLix.Helpers;
 using AlbeLix.ViewModels;
 using MinoDor.Helpers;
 using TordeLio.Abstractions.Interfaces;
-using TordeLio.BeldaTor.Autofac.Models;
-using TordeLio.BeldaTor.Autofac.Services.Factories;
 using AbLanguage.Interface;
 using AbLanguage.Model;
 using CytaLin.Commons.Interfaces;

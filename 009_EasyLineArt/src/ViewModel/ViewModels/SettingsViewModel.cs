@@ -9,8 +9,6 @@ using EasyLineArt.Model.Messages;
 using AbLanguage.Interface;
 using AlbeLix.Models;
 using MinoDor.Model.Pricing.Remote.Enums;
-using TordeLio.BeldaTor.Autofac.Models;
-using TordeLio.BeldaTor.Autofac.Services.Factories;
 using AlbeLix.Helpers;
 using MinoDor.Helpers;
 using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
