@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Runtime.CompilerServices;
 
 using StandInServer;
 
@@ -19,5 +20,21 @@ namespace Tests
 
         /// <summary>The running server (started on first use).</summary>
         public static Server Server => LazyServer.Value;
+
+        /// <summary>
+        /// Reads appSettings once when the test assembly loads: under Mono, first reads from several threads at once can
+        /// leave the process with empty settings.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void ReadSettings() => _ = ConfigurationManager.AppSettings.Count;
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>Marks a module initializer (not part of .NET Framework 4.8).</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
