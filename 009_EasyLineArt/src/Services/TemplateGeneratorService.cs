@@ -152,8 +152,9 @@ namespace EasyLineArt.Services
         }
 
         /// <summary>
-        /// Draws one style from the seed; rng.Next(6) returns 0..5, 5 being the flower. The chosen generator reseeds from the same seed, which means its first
-        /// random draw repeats the one used for this choice.
+        /// Draws one style from the seed; rng.Next(6) returns 0..5, 5 being the flower. The chosen
+        /// generator reseeds from the same seed, which means its first random draw repeats the one
+        /// used for this choice.
         /// </summary>
         private static GeneratedTemplate GenerateMandala( int seed, int size )
         {
