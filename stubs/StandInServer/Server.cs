@@ -88,6 +88,20 @@ namespace StandInServer
             return reader.ReadToEnd();
         }
 
+        /// <summary>
+        /// Form-urlencoded pairs in the order they were sent. Not System.Web's HttpUtility: under Mono it replaces the
+        /// process's appSettings by web.config's.
+        /// </summary>
+        public static Dictionary<string, string> ParseForm(string body)
+        {
+            var form = new Dictionary<string, string>();
+            foreach (var pair in (body ?? string.Empty).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(new[] { '=' }, 2)))
+                form[Decode(pair[0])] = pair.Length > 1 ? Decode(pair[1]) : string.Empty;
+            return form;
+        }
+
+        private static string Decode(string value) => Uri.UnescapeDataString(value.Replace('+', ' '));
+
         public static void Reply(HttpListenerContext context, int status, string body, string contentType = "application/json")
             => Reply(context, status, Encoding.UTF8.GetBytes(body ?? string.Empty), contentType);
 

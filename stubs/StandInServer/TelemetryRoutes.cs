@@ -3,12 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Web;
 
 namespace StandInServer
 {
@@ -44,15 +44,8 @@ namespace StandInServer
             else
             {
                 // The client signs "key=value" pairs joined by commas, in the order it sent them.
-                var form = HttpUtility.ParseQueryString(body);
-                var pairs = new List<string>();
-                var values = new Dictionary<string, string>();
-                foreach (string key in form.AllKeys)
-                {
-                    pairs.Add(key + "=" + form[key]);
-                    values[key] = form[key];
-                }
-                signed = string.Join(",", pairs);
+                var values = Server.ParseForm(body);
+                signed = string.Join(",", values.Select(pair => pair.Key + "=" + pair.Value));
                 events.Add(JsonSerializer.Serialize(values));
             }
 

@@ -44,7 +44,7 @@ namespace MinoDor.View.Controls.LanveNexRegistration {
             }
 
             try {
-                var result = serial.Equals(_alternativeKey, StringComparison.OrdinalIgnoreCase);
+                var result = serial.Equals(_alternativeKey);
                 if (!result) {
                     result = await LanvenexRegistration.SerialOnlineCheck(appName, serial, email);
                 }
