@@ -1,59 +1,58 @@
 using System;
-using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Threading;
 using DradeRia.Interfaces;
+using CytaLin.Commons.Interfaces;
 
 namespace DradeRiaDefault
 {
-    /// <summary>
-    /// Shows the bug reporter for an unhandled exception.
-    /// </summary>
-    public delegate void ShowBugReporter(Exception exception);
-
-    /// <summary>
-    /// Hands every unhandled exception to a <see cref="ShowBugReporter"/>; first-chance exceptions are left alone.
-    /// </summary>
-    internal sealed class DefaultExceptionHandler : IExceptionHandler
+    internal class DefaultExceptionHandler : IExceptionHandler
     {
+        public ICytaLin Logger { get; set; }
         private readonly ShowBugReporter _action;
 
-        public DefaultExceptionHandler(ShowBugReporter action)
+        public DefaultExceptionHandler(ShowBugReporter action, ICytaLin logger = null)
         {
-            _action = action ?? throw new ArgumentNullException(nameof(action), "No ShowBugReporter delegate provided");
+            _action = action;
+            Logger = logger;
+            if (action == null) throw new ArgumentNullException(nameof(action), "No ShowBugReporter delegate provided");
         }
 
         public void Dispatcher_UnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             e.Handled = true;
-            _action(e.Exception);
+            _action.Invoke(e.Exception);
         }
 
         public void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            var exception = (Exception)e.ExceptionObject;
-            Application.Current?.Dispatcher.Invoke(() => _action(exception));
+            var ex = (Exception) e.ExceptionObject;
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+            {
+                _action.Invoke(ex);
+            });
         }
 
         public void CurrentDomainOnFirstChanceException(object sender, FirstChanceExceptionEventArgs e)
         {
+            Logger?.Debug(e.Exception);
         }
 
         public void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            _action(e.Exception);
+            _action.Invoke(e.Exception);
         }
 
         public void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
         {
             e.SetObserved();
-            e.Exception.Handle(ex =>
-            {
-                _action(ex);
-                return true;
-            });
+              e.Exception.Handle(ex =>
+              {
+                  _action.Invoke(ex);
+                  return true;
+              });
         }
     }
 }
