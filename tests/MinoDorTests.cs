@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Reflection;
 using System.Threading.Tasks;
 
 using AlbeLix.Helpers;
@@ -29,23 +28,11 @@ namespace Tests
             AppId = appId, AppName = "EasyLineArt", Version = 2.0, PromoTag = "Spring", CompanyName = "MinoDorTests-" + Guid.NewGuid().ToString("N")
         };
 
-        /// <summary>
-        /// Resolves MinoDor's hosts before any test sends a request: in the Mono test host, appSettings read empty after
-        /// the first HTTP request of the process.
-        /// </summary>
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void ResolveHosts()
-        {
-            StandIn.ReadSettings();
-            RemotePricingService.InitializeService(new Log(null, "1", CytaLinLevel.Info, Path.Combine(Path.GetTempPath(), "minodor-tests.log")));
-            _ = RemotePricingService.Instance;
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LanvenexRegistration).TypeHandle);
-        }
-
         [Fact]
         public async Task Pricing_ReadsPriceAndActiveOfferFromTheStandIn_UnknownAppIsNotFound()
         {
             _ = StandIn.Server;
+            RemotePricingService.InitializeService(new Log(null, "1", CytaLinLevel.Info, Path.Combine(Path.GetTempPath(), "minodor-tests.log")));
             var price = await DiscountAndUrlHelper.GetPriceInformationAsync(App());
             Assert.Equal(39.99, price.LicenseTypePriceInfo.SubscriptionYearly.EUR);
             Assert.False(price.HasPlusVersion);

@@ -1,6 +1,7 @@
 using System;
-using System.Configuration;
 using System.Runtime.CompilerServices;
+
+using AlbeLix.Helpers;
 
 using StandInServer;
 
@@ -13,7 +14,7 @@ namespace Tests
     {
         private static readonly Lazy<Server> LazyServer = new Lazy<Server>(() =>
         {
-            var server = new Server(new Uri(ConfigurationManager.AppSettings["status.example"]).Port);
+            var server = new Server(new Uri(RemoteHostSetting.Resolve("https://status.example/")).Port);
             server.Start();
             return server;
         });
@@ -22,11 +23,10 @@ namespace Tests
         public static Server Server => LazyServer.Value;
 
         /// <summary>
-        /// Reads appSettings once when the test assembly loads: under Mono, first reads from several threads at once can
-        /// leave the process with empty settings.
+        /// Reads the host settings when the test assembly loads, before anything loads System.Web (see RemoteHostSetting).
         /// </summary>
         [ModuleInitializer]
-        internal static void ReadSettings() => _ = ConfigurationManager.AppSettings.Count;
+        internal static void ReadSettings() => RemoteHostSetting.Resolve("https://status.example/");
     }
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Configuration;
 
 namespace AlbeLix.Helpers
@@ -10,6 +11,9 @@ namespace AlbeLix.Helpers
     /// </summary>
     public static class RemoteHostSetting
     {
+        // Read once: under Mono, loading System.Web (RestSharp and log4net use it) replaces the process's configuration.
+        private static readonly NameValueCollection Hosts = new NameValueCollection(ConfigurationManager.AppSettings);
+
         public static string Resolve(string url)
         {
             if (string.IsNullOrEmpty(url))
@@ -25,7 +29,7 @@ namespace AlbeLix.Helpers
                 authorityEnd = url.Length;
 
             var host = url.Substring(hostStart, authorityEnd - hostStart).Split(':')[0];
-            var replacement = ConfigurationManager.AppSettings[host];
+            var replacement = Hosts[host];
 
             return string.IsNullOrWhiteSpace(replacement) ? url : replacement.TrimEnd('/') + url.Substring(authorityEnd);
         }
