@@ -32,7 +32,7 @@ namespace StandInServer
             if (request.HttpMethod != "POST" || (path != "/connect/token" && path != "/connect/revocation"))
                 return false;
 
-            var form = ParseForm(Server.ReadBody(request));
+            var form = Server.ParseForm(Server.ReadBody(request));
             if (request.Headers["Authorization"]?.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase) != true)
             {
                 Server.Reply(context, 401, "{\"error\":\"invalid_client\"}");
@@ -77,17 +77,6 @@ namespace StandInServer
             Server.Reply(context, 200, body.ToJsonString());
             return true;
         }
-
-        // Not System.Web's HttpUtility: under Mono it replaces the process's appSettings by web.config's.
-        private static Dictionary<string, string> ParseForm(string body)
-        {
-            var form = new Dictionary<string, string>();
-            foreach (var pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(new[] { '=' }, 2)))
-                form[Decode(pair[0])] = pair.Length > 1 ? Decode(pair[1]) : string.Empty;
-            return form;
-        }
-
-        private static string Decode(string value) => Uri.UnescapeDataString(value.Replace('+', ' '));
 
         private static string Field(Dictionary<string, string> form, string name) => form.TryGetValue(name, out var value) ? value : string.Empty;
     }
