@@ -17,6 +17,7 @@ using EasyLineArt.ViewModel.ViewModels;
 using MinoDor;
 using MinoDor.Helpers;
 using MinoDor.Model;
+using MinoDor.Model.Messages;
 using MinoDor.View.Controls.RestrictedScreen;
 using MinoDor.View.Extensions;
 using PrinoTia;
@@ -121,8 +122,10 @@ namespace EasyLineArt
 
             ViewModelLocatorExtension.InitResolver(type => _container.Resolve(type));
 
+            var messageHub = _container.Resolve<IMessageHub>();
+            PrinoTiaFacade.ApplicationTypeChanged += (sender, type) => messageHub.Publish(new ApplicationTypeChanged(type));
             // Published from worker threads too (ImageProcessingService), so shown on the UI thread.
-            _container.Resolve<IMessageHub>().Subscribe<ShowBuyScreen>(_ =>
+            messageHub.Subscribe<ShowBuyScreen>(_ =>
                 Dispatcher.BeginInvoke(new Action(ShowRestrictedFunctionLimitationWindow)));
         }
 
