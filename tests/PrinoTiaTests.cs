@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -19,6 +20,7 @@ using PrinoTia.Model.Registration.Local;
 using PrinoTia.Model.Registration.Local.Models;
 using PrinoTia.Model.Registration.Remote;
 using PrinoTia.Model.Registration.Remote.Enums;
+using PrinoTia.Model.Registration.Remote.Models;
 using PrinoTia.ViewModel.Mediator;
 using PrinoTia.ViewModel.ViewModels.License;
 using PrinoTia.ViewModel.ViewModels.License.Pages;
@@ -171,6 +173,35 @@ namespace Tests
             });
 
             Assert.Equal(daysLeft, s.Manager.GetDaysUntilTrialExpires(s.App, 30));
+        }
+
+        [Fact]
+        public async Task Polling_ErrorFromTheService_ShowsTheErrorPage()
+        {
+            using var s = new Setup();
+            var registration = new RegistrationViewModel(s.App, s.Log, s.Mediator, s.Manager);
+            var error = new ErrorViewModel(s.Log, s.Mediator, "contact", s.Language);
+            var unreachable = new RemoteRegistrationService(s.Log, new RemoteRegistrationEndpoint("http://127.0.0.1:9", "t"));
+            var waiting = new WaitingForActivationViewModel(s.Log, s.Mediator, s.Manager, unreachable, "contact", s.App, s.Language);
+
+            s.Mediator.NotifyColleagues("RefreshUserInstance", new User { Email = "anna.muster@example.com" });
+            s.Mediator.NotifyColleagues("StartPollingForActivation");
+            await (Task)typeof(WaitingForActivationViewModel).GetProperty("PollingTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(waiting);
+
+            Assert.Equal("ErrorView", registration.SelectedView);
+            Assert.Equal((int)UserInNewsletterStatus.Unknown, error.ErrorCode);
+        }
+
+        [Fact]
+        public void ErrorPage_MessageWithoutResponse_DropsTheEarlierCode()
+        {
+            using var s = new Setup();
+            var error = new ErrorViewModel(s.Log, s.Mediator, "contact", s.Language);
+
+            s.Mediator.NotifyColleagues("ShowSoftErrorView", new IsUserInNewsletterResponse(UserInNewsletterStatus.ServerError));
+            Assert.Equal((int)UserInNewsletterStatus.ServerError, error.ErrorCode);
+            s.Mediator.NotifyColleagues("ShowSoftErrorView");
+            Assert.Equal(-1, error.ErrorCode);
         }
     }
 }

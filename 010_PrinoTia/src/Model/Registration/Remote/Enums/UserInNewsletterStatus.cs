@@ -1,7 +1,8 @@
 namespace PrinoTia.Model.Registration.Remote.Enums
 {
     /// <summary>
-    /// Result of the newsletter (activation) check; the error page shows it as a number.
+    /// Result of the newsletter (activation) check; the error page shows it as a number. The
+    /// upper-case error names are the waiting page's names for the service's errors.
     /// </summary>
     public enum UserInNewsletterStatus
     {
@@ -11,11 +12,12 @@ namespace PrinoTia.Model.Registration.Remote.Enums
         TooManyRequests,
         ServerError,
         Unknown,
-        GWN_ERROR,
         WEBSEITE_NICHT_ERREICHBAR,
         SV_NICHT_ERREICHBAR,
-        SV_ERROR,
-        CLIENT_ERROR,
-        FIREWALL_ERROR
+
+        GWN_ERROR = Unknown,
+        SV_ERROR = ServerError,
+        CLIENT_ERROR = InvalidAccessToken,
+        FIREWALL_ERROR = TooManyRequests
     }
 }

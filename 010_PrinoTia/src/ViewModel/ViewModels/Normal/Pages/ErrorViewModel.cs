@@ -24,7 +24,7 @@ namespace PrinoTia.ViewModel.ViewModels.Normal.Pages
         public string ContactUrl { get; }
 
         /// <summary>
-        /// -1 stays in place when the message carried no recognised response.
+        /// -1 when the message carried no recognised response.
         /// </summary>
         private int _errorCode = -1;
         public int ErrorCode
@@ -93,6 +93,7 @@ namespace PrinoTia.ViewModel.ViewModels.Normal.Pages
             else
             {
                 _log.Warn($"Unknown response found. No error code found in {obj}");
+                ErrorCode = -1;
             }
         }
     }

@@ -181,7 +181,6 @@ namespace PrinoTia.ViewModel.ViewModels.Normal.Pages
                 }
                 else
                 {
-                    // Status values not listed here leave the page as it is.
                     switch (newsletterResponse.UserInNewsletterStatus)
                     {
                         case UserInNewsletterStatus.GWN_ERROR:
@@ -224,16 +223,12 @@ namespace PrinoTia.ViewModel.ViewModels.Normal.Pages
             // Create a messagebox with countdown timer to display the remaining time for the sourcing of emails
             DispatcherTimer cdTimer = null;
             TimeSpan cdTime = TimeSpan.FromSeconds(_resendClickCounter * RESEND_TARPIT_MULTIPLICANT);
-            // TimeSpan.Seconds is the 0–59 seconds component, not the total; from the twelfth
-            // click (60 s) the display wraps, and at exactly 60 s it shows 0.
-            CountDownTimer = cdTime.Seconds;
+            CountDownTimer = (int)cdTime.TotalSeconds;
             cdTimer = new DispatcherTimer(new TimeSpan(0, 0, 1), DispatcherPriority.Normal, delegate
             {
                 cdTime = cdTime.Add(TimeSpan.FromSeconds(-1));
-                CountDownTimer = cdTime.Seconds;
+                CountDownTimer = (int)cdTime.TotalSeconds;
 
-                // The seconds check also stops the ticker when a wrapped value reaches 0 before
-                // the full time has passed.
                 if (cdTime == TimeSpan.Zero || CountDownTimer == 0) cdTimer.Stop();
             }, Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher);
             cdTimer.Start();
