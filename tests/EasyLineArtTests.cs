@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using AbLanguage;
 using Easy.MessageHub;
 using EasyLineArt.Helpers;
 using EasyLineArt.Model;
@@ -95,6 +96,22 @@ namespace Tests
             Assert.Equal(new[] { "photo.PNG", "other.jpg" }, selected);
             Assert.Equal("other.jpg", home.DroppedImagePath);
             Assert.Single(views);
+        }
+
+        [Fact]
+        public void Introduction_ShownAgain_StartsAtTheFirstStep()
+        {
+            var hub = new MessageHub();
+            var introduction = new IntroductionOverlayViewModel(new AppSettings(), hub, new Language("en-US", null));
+            introduction.NextCommand.Execute(null);
+            introduction.NextCommand.Execute(null);
+            Assert.Equal(3, introduction.CurrentStep);
+
+            // "Show introduction again" in the settings (or the dev view).
+            hub.Publish(new ShowIntroductionMessage(true));
+
+            Assert.Equal(1, introduction.CurrentStep);
+            Assert.Equal("Step1", introduction.CurrentVisualState);
         }
     }
 }

@@ -9,11 +9,12 @@ namespace EasyLineArt.Model;
 public sealed class Snapshot
 {
     /// <summary>
-    /// Plain fields copied from a TextOverlayItem so the undo record holds values, not the live
-    /// bindable item.
+    /// Plain fields copied from a TextOverlayItem, and the item itself, which the undo puts back
+    /// with these values so that earlier undo records still find it.
     /// </summary>
     public sealed class TextOverlaySnapshot
     {
+        public EasyLineArt.Model.ImageProcessing.TextOverlayItem Overlay;
         public string Text;
         public float X;
         public float Y;

@@ -250,6 +250,8 @@ namespace EasyLineArt.Services
 
             using (var results = _session.Run(inputs))
             {
+                // A Cancel during the model run ends here, before the page is made.
+                ct.ThrowIfCancellationRequested();
                 var bitmap = ImageConversionHelper.ApplyPostProcessing(
                     results.First().AsTensor<float>(), sourceImage.Width, sourceImage.Height);
 

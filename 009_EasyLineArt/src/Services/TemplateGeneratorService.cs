@@ -88,10 +88,10 @@ namespace EasyLineArt.Services
                         // Rec. 601 luma weights. The alpha channel is ignored, so fully
                         // transparent pixels are judged by their colour bytes alone.
                         var lum = 0.299 * red + 0.587 * green + 0.114 * blue;
-                        // Dark pixels become outline (-1) and light ones become 0. Only the later
-                        // ApplyUniqueRegions pass turns 0 into numbered areas. For example, pure
+                        // Dark pixels become outline (-1) and light ones become 1, which the later
+                        // ApplyUniqueRegions pass turns into numbered areas. For example, pure
                         // red gives 0.299*255 ≈ 76, which is below 128 and so counts as outline.
-                        map[i] = lum < 128 ? -1 : 0;
+                        map[i] = lum < 128 ? -1 : 1;
                     }
 
                     var template = new GeneratedTemplate { Width = width, Height = height, RegionMap = map };
@@ -786,12 +786,15 @@ namespace EasyLineArt.Services
                     var dist = Math.Sqrt( dx * dx + dy * dy );
                     var angle = Math.Atan2( dy, dx );
                     // (angle + π)/halfPi can reach points when angle == π. pointIdx is only used
-                    // in the sine term, so an index one past the end causes no harm there.
+                    // for the offset within a point's wedge, so an index one past the end causes
+                    // no harm there.
                     var pointIdx = (int)((angle + Math.PI) / halfPi);
-                    var frac = Math.Abs( Math.Sin( (angle - pointIdx * halfPi) * 0.5 ) );
+                    // frac is 0 at the middle of a point's wedge and 0.5 at its edges, so the
+                    // star's radius runs from innerR at a tip down to innerR/2 between two tips.
+                    var frac = Math.Abs( (angle + Math.PI - pointIdx * halfPi) / halfPi - 0.5 );
                     if (dist < innerR)
                     {
-                        var style = frac > 0.5 ? 0 : 1;
+                        var style = dist < innerR * (1 - frac) ? 0 : 1;
                         map[y * size + x] = ((cx2 * 3 + cy2 * 5 + style + 2000) % 6) + 1;
                     }
                     else
@@ -813,11 +816,12 @@ namespace EasyLineArt.Services
                 for (var x = 0; x < size; x++)
                 {
                     var row = y / brickW;
-                    // rx is measured from an unshifted column grid, while col uses the row offset.
-                    // As a result, the vertical gap lines stay aligned across rows.
-                    var rx = (double)(x % brickH) / brickH;
-                    var ry = (double)(y % brickW) / brickW;
                     var rowOff = row % 2 == 1 ? brickH / 2 : 0;
+                    // rx is measured from the column grid shifted by the row offset, as col is, so
+                    // the gap lines of odd rows sit half a brick over. Adding brickH keeps the
+                    // value non-negative at the left edge.
+                    var rx = (double)((x + brickH - rowOff) % brickH) / brickH;
+                    var ry = (double)(y % brickW) / brickW;
                     // x - rowOff can be negative at the left edge. Integer division truncates
                     // toward zero there, so the first partial brick shares column 0.
                     var col = (x - rowOff) / brickH;
@@ -960,6 +964,8 @@ namespace EasyLineArt.Services
             var rng = new System.Random( seed );
             var tileSize = size / rng.Next( 5, 10 );
             var map = new int[size * size];
+            // Drawn once, so every tile is subdivided alike.
+            var steps = rng.Next( 2, 4 );
 
             for (var y = 0; y < size; y++)
             {
@@ -971,9 +977,6 @@ namespace EasyLineArt.Services
                     var localX = (double)(x % tileSize) / tileSize;
                     var localY = (double)(y % tileSize) / tileSize;
 
-                    // This draws a new random value for every pixel, so the subdivision count
-                    // varies pixel by pixel within a tile.
-                    var steps = rng.Next( 2, 4 );
                     var vx = Math.Min( (int)(localX * steps), steps - 1 );
                     var vy = Math.Min( (int)(localY * steps), steps - 1 );
 

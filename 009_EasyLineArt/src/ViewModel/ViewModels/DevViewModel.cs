@@ -87,10 +87,9 @@ namespace EasyLineArt.ViewModel.ViewModels
             DisplayIntroductionCommand = new RelayCommand(async x => ShowIntroduction());
 
             InitSubscriptionInformation();
-            // Read once; the handler below raises a change but never re-reads the value, so
-            // bindings get the cached value.
+            // Read once; the handler below stores each new type, which raises the change.
             ApplicationType = PrinoTia.PrinoTiaFacade.ApplicationType;
-            _messageHub.Subscribe<MinoDor.Model.Messages.ApplicationTypeChanged>(x => { InvokePropertyChanged("ApplicationType"); });
+            _messageHub.Subscribe<MinoDor.Model.Messages.ApplicationTypeChanged>(x => { ApplicationType = x.Type; });
 
             LineArtModelStyleOptions = new List<LineArtModelStyleOption>
             {
@@ -169,9 +168,8 @@ namespace EasyLineArt.ViewModel.ViewModels
 
         private async Task ShowRegistration()
         {
-            // These notifications pass on stored values; nothing here reloads them after logout.
-            InvokePropertyChanged(nameof(ConnectionState));
-            InvokePropertyChanged(nameof(SubscriptionData));
+            // Read again, so that after logout the view shows (and Logout follows) the new state.
+            InitSubscriptionInformation();
 
             // Set before reopening windows, so closing the current windows does not end the
             // process while registration restarts.

@@ -74,6 +74,8 @@ namespace EasyLineArt.ViewModel.ViewModels
             // This subscription keeps the view model alive as long as the language service holds
             // the handler.
             _language.LanguageChanged += Language_LanguageChanged;
+            // Shown again (from the settings or the dev view), the introduction starts at step 1.
+            _messageHub.Subscribe<ShowIntroductionMessage>(msg => { if (msg.ForceShow) { CurrentStep = 1; UpdateStepState(); } });
 
             // Runs once here so the first visual state and back-button visibility match step 1
             // before any binding reads them.

@@ -432,11 +432,6 @@ namespace EasyLineArt.ViewModel.ViewModels
             };
             if (dlg.ShowDialog() != true)
                 return;
-            if (Overlays.Any())
-            {
-                PreviewImage = _processingService.AddTextOverlay(PreviewImage, Overlays);
-            }
-            Overlays.Clear();
             var isJpg = dlg.FileName.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) ||
                         dlg.FileName.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase);
             var exportBitmap = BuildExportBitmap(IncludeLegendInExport);
@@ -464,11 +459,6 @@ namespace EasyLineArt.ViewModel.ViewModels
             var pd = new System.Windows.Controls.PrintDialog();
             if (pd.ShowDialog() != true)
                 return;
-            if (Overlays.Any())
-            {
-                PreviewImage = _processingService.AddTextOverlay(PreviewImage, Overlays);
-            }
-            Overlays.Clear();
             var exportBitmap = BuildExportBitmap(IncludeLegendInExport);
             if (exportBitmap is null)
                 return;
@@ -505,14 +495,15 @@ namespace EasyLineArt.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// Builds the final export bitmap: preview image with optional legend box appended below.
+        /// Builds the final export bitmap: a copy of the preview image with the text overlays drawn in
+        /// and optional legend box appended below; the preview and the overlays stay as they are.
         /// </summary>
         private BitmapSource BuildExportBitmap(bool includeLegend)
         {
             if (PreviewImage == null)
                 return null;
 
-            var baseBitmap = BitmapSourceToGdiBitmap(PreviewImage);
+            var baseBitmap = BitmapSourceToGdiBitmap(_processingService.AddTextOverlay(PreviewImage, Overlays));
 
             if (!includeLegend || !HasLegend)
             {
@@ -718,7 +709,7 @@ namespace EasyLineArt.ViewModel.ViewModels
             {
                 RegionColors = new Dictionary<int, Color>(_regionColors),
                 BrushPixels = _brushPixels != null ? (byte[])_brushPixels.Clone() : null,
-                Overlays = Overlays.Select(o => new TextOverlaySnapshot { Text = o.Text, X = o.X, Y = o.Y, FontSize = o.FontSize }).ToList()
+                Overlays = Overlays.Select(o => new TextOverlaySnapshot { Overlay = o, Text = o.Text, X = o.X, Y = o.Y, FontSize = o.FontSize, FontFamilyName = o.FontFamilyName }).ToList()
             };
         }
 
@@ -729,8 +720,12 @@ namespace EasyLineArt.ViewModel.ViewModels
                 _regionColors[kv.Key] = kv.Value;
             _brushPixels = state.BrushPixels != null ? (byte[])state.BrushPixels.Clone() : null;
             Overlays.Clear();
+            // The overlay itself comes back, so an earlier "add text" undo still finds it by its Id.
             foreach (var s in state.Overlays)
-                Overlays.Add(new TextOverlayItem { Text = s.Text, X = s.X, Y = s.Y, FontSize = s.FontSize });
+            {
+                s.Overlay.Text = s.Text; s.Overlay.X = s.X; s.Overlay.Y = s.Y; s.Overlay.FontSize = s.FontSize; s.Overlay.FontFamilyName = s.FontFamilyName;
+                Overlays.Add(s.Overlay);
+            }
         }
 
         private List<PixelChange> PaintBrushAtWithChanges(int cx, int cy, Color color)
