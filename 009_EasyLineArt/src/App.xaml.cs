@@ -80,6 +80,13 @@ namespace EasyLineArt
             return settings;
         }
 
+        protected override bool IsSettingsExportImportEnabled => true;
+
+        /// <summary>
+        /// The framework applies a staged import as BaseSettings; App.Settings needs AppSettings.
+        /// </summary>
+        protected override void ReplaceSettingsWithImport<T>() => base.ReplaceSettingsWithImport<AppSettings>();
+
         protected override void ConfigureFeatureScreenParameter(FeatureScreenParameter parameter)
         {
             parameter.Feature2Key = "EasyLineArt.BuyScreen.FeatureKey2.Title";

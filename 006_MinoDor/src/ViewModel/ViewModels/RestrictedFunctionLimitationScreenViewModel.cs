@@ -1,3 +1,4 @@
+using MinoDor.Model.Pricing.Remote.Enums;
 using MinoDor.Model.TipScreen;
 using CytaLin.Commons.Interfaces;
 
@@ -25,7 +26,7 @@ namespace MinoDor.ViewModel.ViewModels
 
         private readonly RestrictedScreenParameter _parameter;
 
-        public RestrictedFunctionLimitationScreenViewModel(RestrictedScreenParameter parameter, ICytaLin log = null) : base(parameter, log)
+        public RestrictedFunctionLimitationScreenViewModel(RestrictedScreenParameter parameter, ICytaLin log = null) : base(parameter, log, Dialog.RestrictedFunctionUpgrade)
         {
             _parameter = parameter;
         }

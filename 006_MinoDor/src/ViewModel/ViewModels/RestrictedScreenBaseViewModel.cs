@@ -32,7 +32,7 @@ namespace MinoDor.ViewModel.ViewModels
 
         public ICommand LoginCommand { get; }
 
-        protected RestrictedScreenBaseViewModel(RestrictedScreenParameter parameter, ICytaLin log = null) : base(log, parameter, Dialog.Restricted)
+        protected RestrictedScreenBaseViewModel(RestrictedScreenParameter parameter, ICytaLin log = null, Dialog dialog = Dialog.Restricted) : base(log, parameter, dialog)
         {
             LoginCommand = new RelayCommand(async _ => await Login());
         }

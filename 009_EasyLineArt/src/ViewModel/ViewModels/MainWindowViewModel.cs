@@ -21,7 +21,7 @@ namespace EasyLineArt.ViewModel.ViewModels
         private MainWindowView _selectedView;
         private bool _buyScreenPublishPending;
 
-        public static bool IsDebug => false;
+        public static bool IsDebug => MinoDor.AbstractApplication.AppInformation?.DebugMode == true;
 
         public MainWindowView SelectedView
         {
