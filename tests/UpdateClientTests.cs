@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -16,8 +17,17 @@ using Xunit;
 
 namespace Tests
 {
-    public class UpdateClientTests
+    public class UpdateClientTests : IDisposable
     {
+        // The shipped manifest offers nothing (its version is the program's own); these tests offer 2.0 themselves.
+        private static readonly string ManifestFile = Path.Combine(StandIn.Server.DataFolder, "Update.json");
+        private readonly string _shippedManifest = File.ReadAllText(ManifestFile);
+
+        public UpdateClientTests() =>
+            File.WriteAllText(ManifestFile, "{\"version\": 2.0, \"updateType\": \"Automatic\", \"payload\": \"Update.zip\"}");
+
+        public void Dispose() => File.WriteAllText(ManifestFile, _shippedManifest);
+
         private static AppInformation App(double version) => new AppInformation { AppId = 42, AppName = "EasyLineArt", Version = version };
 
         // Built as AbstractApplication.CheckForUpdate builds it, with the host from the setting.

@@ -1,6 +1,6 @@
 // Update server (working replacement): answers the update manifest from Data/Update.json, "available" only when that
-// version is newer than the one asked about, and serves the payload (a zip of the complete program folder, here a
-// placeholder: Data/Update.zip).
+// version is newer than the one asked about, and serves the payload (a zip of the complete program folder). As
+// shipped the manifest holds the program's own version, so it offers nothing; Data/Update.zip is a placeholder.
 using System.Globalization;
 using System.IO;
 using System.Net;
