@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,8 +23,11 @@ using PrinoTia.Model.Registration.Remote.Enums;
 using PrinoTia.ViewModel.Mediator;
 using PrinoTia.ViewModel.ViewModels.License;
 using PrinoTia.ViewModel.ViewModels.License.Pages;
+using PrinoTia.ViewModel.ViewModels.Login.Pages;
 using PrinoTia.ViewModel.ViewModels.Normal;
 using PrinoTia.ViewModel.ViewModels.Normal.Pages;
+
+using StandInServer;
 
 using Xunit;
 
@@ -63,24 +67,39 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The free sign-up of the Login flow ("continue free", e-mail form, waiting page) against the stand-in. The
+        /// Login flow's host, which sets the Free type, needs WPF's Application: the Normal host shows the pages here.
+        /// </summary>
         [Fact]
-        public async Task OnlineRegistration_RefusedByServer_ShowsErrorPageWithTheRefusal()
+        public async Task FreeRegistration_GoesFromRequestThroughWaitingToRegisteredOnceTheLinkIsOpened()
         {
             using var s = new Setup();
+            s.App.Features.LoginEnabled = true;
             var registration = new RegistrationViewModel(s.App, s.Log, s.Mediator, s.Manager);
-            var error = new ErrorViewModel(s.Log, s.Mediator, "contact", s.Language);
-            var form = new OnlineRegistrationViewModel(s.Manager, s.Email, s.Mediator, s.Log, s.App, s.Language);
+            var form = new LoginOnlineRegistrationViewModel(s.Manager, s.Email, s.Mediator, s.Log, "contact", s.App, s.Language);
+            _ = new WaitingForActivationViewModel(s.Log, s.Mediator, s.Manager, new RemoteRegistrationService(s.Log, new RemoteRegistrationEndpoint(RemoteHostSetting.Resolve("https://licensing.example/v1"), "t")), "contact", s.App, s.Language);
+            var email = $"free-{Guid.NewGuid():N}@example.com";
 
-            form.Email = "anna.muster@example.com";
-            form.FirstName = "Anna";
+            form.ContinueFreeCommand.Execute(null);
+            Assert.Equal("OnlineRegistrationView", registration.SelectedView);
+            form.Email = email;
             form.TermsAccepted = true;
-            Assert.True(form.RequestRegistrationCommand.CanExecute(null));
             await form.RequestRegistration();
 
-            Assert.Equal("ErrorView", registration.SelectedView);
-            Assert.Equal((int)ActivationLinkStatus.InvalidAccessToken, error.ErrorCode);
-            Assert.False(s.Manager.GotRegisteredAlready(s.App));
-            Assert.Equal("anna.muster@example.com", s.Manager.GetUser().Email);
+            Assert.Equal("WaitingForActivationView", registration.SelectedView);
+            Assert.Equal(RegistrationStatus.WaitingForActivation, await s.Manager.RegisterProgramOnline(s.App, CultureInfo.InvariantCulture, CancellationToken.None));
+
+            // The "e-mail": the link the stand-in wrote for this address; opening it confirms the address.
+            var link = File.ReadAllLines(Path.Combine(StandIn.Server.DataFolder, EmailRegistrationRoutes.ReceivedFile)).Last(line => line.StartsWith(email + " ")).Split(' ')[1];
+            using (var client = new WebClient())
+                client.DownloadString(link);
+            for (var i = 0; i < 100 && registration.SelectedView != "SuccessView"; i++)
+                await Task.Delay(100);
+
+            Assert.Equal("SuccessView", registration.SelectedView);
+            Assert.Equal(RegistrationStatus.Registered, await s.Manager.RegisterProgramOnline(s.App, CultureInfo.InvariantCulture, CancellationToken.None));
+            Assert.True(s.Manager.GotRegisteredAlready(s.App));
         }
 
         [Fact]

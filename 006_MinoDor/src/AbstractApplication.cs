@@ -1103,7 +1103,7 @@ namespace MinoDor
             }
             else if (TestSubscriptionRenewedMode)
             {
-                parameter = GetTestSubscriptionScreenParameter(300);
+                parameter = GetTestSubscriptionScreenParameter(300, new SubscriptionData { LicenseExp = DateTimeProvider.UtcNow });
             }
 
             ShowSubscriptionScreen(parameter);
@@ -1137,7 +1137,8 @@ namespace MinoDor
         /// All flags are set before any are acted on. The order of the checks is the priority
         /// order: install and uninstall first, then the bug reporter and license/subscription
         /// tests, which stop startup without calling Shutdown, then login and registration tests,
-        /// which shut down. The remaining switches only set a mode and let startup go on.
+        /// which shut down when they have finished. The remaining switches only set a mode and let
+        /// startup go on.
         /// </summary>
         protected virtual bool EvaluateCommandLineParameters()
         {
@@ -1222,22 +1223,23 @@ namespace MinoDor
 
             if (TestLoginMode)
             {
+                // These tests shut the app down when they have finished; closing a dialog must not.
+                ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 OnTestLoginMode();
-                Shutdown();
                 return false;
             }
 
             if (TestLoginOnlyMode)
             {
+                ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 OnTestLoginOnlyMode();
-                Shutdown();
                 return false;
             }
 
             if (TestRegistrationMode)
             {
+                ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 OnTestRegistrationMode();
-                Shutdown();
                 return false;
             }
 
@@ -1463,12 +1465,18 @@ namespace MinoDor
 
         protected virtual async Task OnSubscriptionExpired()
         {
-            await CynoRiaFacade.StartLogoutAsync();
-            // After logout ApplicationType is checked again. The app exits only if it is still
-            // unrestricted; otherwise it keeps running in the reduced mode.
-            if (PrinoTiaFacade.ApplicationType == ApplicationType.Unrestricted)
+            try
             {
-                Shutdown(1);
+                await CynoRiaFacade.StartLogoutAsync();
+            }
+            finally
+            {
+                // After logout, failed or not, ApplicationType is checked again. The app exits only
+                // if it is still unrestricted; otherwise it keeps running in the reduced mode.
+                if (PrinoTiaFacade.ApplicationType == ApplicationType.Unrestricted)
+                {
+                    Shutdown(1);
+                }
             }
         }
 
@@ -1608,6 +1616,7 @@ namespace MinoDor
         {
             var window = CreateMainWindow() ?? throw new InvalidOperationException("MainWindow is null");
             MainWindow = window;
+            _isMainWindowClosing = false;
             
             window.Closing += MainWindow_Closing;
             window.Loaded += MainWindow_Loaded;
@@ -1795,10 +1804,10 @@ namespace MinoDor
         {
             InitializeRegistration(log, language, appInformation);
             RegistrationStatus result = await PrinoTiaFacade.StartRegistration();
-            // With login enabled, a pending light registration still counts as passed; otherwise
-            // only Ok does. && binds tighter than ||.
+            // With login enabled, a pending light registration and an expired subscription (its
+            // screen follows on the main window) still count as passed; otherwise only Ok does.
             return result == RegistrationStatus.Ok ||
-                   AppInformation.Features.LoginEnabled && result == RegistrationStatus.LightRegistrationNeeded;
+                   AppInformation.Features.LoginEnabled && result is RegistrationStatus.LightRegistrationNeeded or RegistrationStatus.Expired;
         }
 
         #endregion Initializations
@@ -1808,9 +1817,8 @@ namespace MinoDor
         #region Login
 
         /// <summary>
-        /// These are async void, so EvaluateCommandLineParameters calls Shutdown before the test
-        /// finishes. The test runs on during shutdown, and its exceptions go to the dispatcher's
-        /// handler.
+        /// These are async void: each shuts the app down once the test and its clean-up have run.
+        /// Their exceptions go to the dispatcher's handler.
         /// </summary>
         protected virtual async void OnTestLoginMode()
         {
@@ -1821,6 +1829,7 @@ namespace MinoDor
 
             await StartLoginTest();
             await ClearLoginAndRegistration();
+            Shutdown();
         }
 
         protected virtual async void OnTestLoginOnlyMode()
@@ -1832,6 +1841,7 @@ namespace MinoDor
 
             await StartLoginTest();
             await ClearLoginAndRegistration();
+            Shutdown();
         }
 
         private static async Task StartLoginTest()
@@ -1881,23 +1891,26 @@ namespace MinoDor
             {
                 Directory.Delete(testDirectory, true);
             }
+
+            Shutdown();
         }
 
         #endregion Registration
 
         #region Subscription
         
-        private static SubscriptionScreenParameter GetTestSubscriptionScreenParameter(int expiresInDays)
+        private static SubscriptionScreenParameter GetTestSubscriptionScreenParameter(int expiresInDays, SubscriptionData previousSubscriptionData = null)
         {
             // MOCK
 
             var subscriptionData = new SubscriptionData
             {
-                LicenseExp = DateTimeProvider.UtcNow.AddDays(expiresInDays)
+                LicenseExp = DateTimeProvider.UtcNow.AddDays(expiresInDays),
+                NextRenewal = DateTimeProvider.UtcNow.AddDays(expiresInDays)
             };
 
             var parameter = new SubscriptionScreenParameter(AppInformation, Language,
-                subscriptionData);
+                subscriptionData, previousSubscriptionData);
 
             return parameter;
         }

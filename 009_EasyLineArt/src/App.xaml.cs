@@ -53,6 +53,8 @@ namespace EasyLineArt
                 SetupAppId = "EasyLineArt"
             };
             appInformation.Features.LoginEnabled = true;
+            // The free tier: "continue free" registers an e-mail address and runs restricted.
+            appInformation.Features.LiteRegistration = true;
             // The sign-in client; its secret is not part of the sources.
             appInformation.AdditionalParameters["ClientId"] = "easylineart-desktop";
             appInformation.AdditionalParameters["ClientSecret"] = string.Empty;

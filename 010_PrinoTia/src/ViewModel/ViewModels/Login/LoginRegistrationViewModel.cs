@@ -277,8 +277,8 @@ namespace PrinoTia.ViewModel.ViewModels.Login
                 {
                     RegistrationStatus status = await _registrationManager.RegisterProgramOnline(_appInformation, cultureInfo, _cancellationTokenSource.Token);
 
-
-                    if (status == RegistrationStatus.Registered)
+                    // A registration still waiting for activation runs restricted as a confirmed one.
+                    if (status is RegistrationStatus.Registered or RegistrationStatus.WaitingForActivation)
                     {
                         _registrationManager.SetApplicationType(ApplicationType.Free);
                     }
