@@ -10,6 +10,7 @@ using AlbeLix.Helpers;
 using AlbeLix.Models;
 using CynoRia;
 using CynoRia.Enums;
+using CynoRia.Interfaces;
 using CynoRia.Model;
 using CynoRia.Services;
 using CytaLin;
@@ -179,6 +180,33 @@ namespace Tests
 
             Assert.True(LicenseService.IsTokenExpired(now, now));
             Assert.False(LicenseService.IsTokenExpired(now.AddTicks(1), now));
+        }
+
+        /// <summary>Records the connection states handed to the app's event handler.</summary>
+        private sealed class StateRecorder : ICynoRiaEventHandler
+        {
+            public readonly List<ConnectionState> States = new List<ConnectionState>();
+            public void OnConnectionStateChanged(ConnectionState connectionState) => States.Add(connectionState);
+            public Task<bool?> OnSubscriptionExpiredWarningAsync() => Task.FromResult<bool?>(null);
+            public Task<bool?> OnNoNetworkWarningAsync() => Task.FromResult<bool?>(null);
+            public void OnShutdownRequested() { }
+            public void OnSubscriptionDataChanged(SubscriptionData subscriptionData) { }
+            public void OnLoginResultChanged(LoginResult loginResult) { }
+        }
+
+        [Fact]
+        public async Task CheckLogin_offline_reports_Offline_once()
+        {
+            using var setup = new Setup();
+            setup.App.Features.CanAccessOffline = true;
+            var data = new SubscriptionData { TokenIssuedDate = DateTimeProvider.UtcNow, NextRenewal = DateTimeProvider.UtcNow.AddDays(30) };
+            setup.Local.StoreLoginInformation(new LocalLoginInformation(setup.App.AppId, data, "r"));
+            var manager = setup.Manager(new HttpClient(new Unavailable()));
+            var recorder = new StateRecorder();
+            manager.SetEventHandlers(recorder);
+
+            Assert.Equal(LoginResult.Success, await manager.CheckLogin());
+            Assert.Equal(new[] { ConnectionState.Offline }, recorder.States.ToArray());
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 
 using AlbeLix.Helpers;
@@ -16,6 +18,7 @@ using MinoDor.Model.Enums;
 using MinoDor.Model.LanvenexRegistration;
 using MinoDor.Model.Pricing.Remote;
 using MinoDor.Model.Pricing.Remote.Enums;
+using MinoDor.ViewModel.ViewModels.Settings;
 
 using Xunit;
 
@@ -121,6 +124,47 @@ namespace Tests
             Assert.Equal("https://go.vendor.example/inappadbuyfull/1001/license-within-5/spring", DiscountAndUrlHelper.GetOfferUrl(app, Dialog.DaysLeftDonation, 5));
             Assert.Equal("https://go.vendor.example/inappadbuydiscount/1001/trial-expired-specialoffer/spring", DiscountAndUrlHelper.GetOfferUrl(app, Dialog.TrialOverFirstTime));
             Assert.Equal("https://go.vendor.example/inappadbuyfull/1001/license-expired/spring", DiscountAndUrlHelper.GetOfferUrl(app, Dialog.DaysLeftFunctionUpgrade));
+        }
+
+        /// <summary>Reaches the settings view model's version rule; its constructor (never run) needs the WPF application.</summary>
+        private sealed class VersionRule : SettingsViewModelBase
+        {
+            private VersionRule() : base(null, null, null, null, null) { }
+
+            public static bool Accepts(VersionCompatibility compatibility, double exported, double running)
+                => ((VersionRule)FormatterServices.GetUninitializedObject(typeof(VersionRule))).CheckVersionCompatiblity(compatibility, exported, running);
+        }
+
+        [Fact]
+        public void SettingsImport_SameMajorComparesWholeNumbers_AllAcceptsEveryVersion()
+        {
+            Assert.True(VersionRule.Accepts(VersionCompatibility.SameMajor, 2.4, 2.6));
+            Assert.False(VersionRule.Accepts(VersionCompatibility.SameMajor, 1.6, 2.0));
+            Assert.True(VersionRule.Accepts(VersionCompatibility.All, 1.0, 2.0));
+            Assert.True(VersionRule.Accepts(VersionCompatibility.All, 3.5, 2.0));
+        }
+
+        [Fact]
+        public async Task SettingsExport_WritesTheMetadataIntoTheArchive_NotIntoTheWorkingDirectory()
+        {
+            var app = App();
+            File.Delete("SettingsMetaData.json");
+            try
+            {
+                using var temp = new TempFolder();
+                var zip = temp.File("export.zip");
+                Assert.True(await SettingsExportImportHelper.CreateZip(null, app, new SettingsExportImportConfiguration(VersionCompatibility.SameMajor, files: new List<string>()), zip));
+
+                Assert.False(File.Exists("SettingsMetaData.json"));
+                using var archive = ZipFile.OpenRead(zip);
+                using var reader = new StreamReader(archive.GetEntry("SettingsMetaData.json").Open());
+                var metaData = System.Text.Json.JsonSerializer.Deserialize<SettingsExportMetaData>(reader.ReadToEnd());
+                Assert.Equal((2.0, 1001), (metaData.Version, metaData.AppId));
+            }
+            finally
+            {
+                Directory.Delete(ApplicationPathHelper.GetCompanyLocalAppDataPath(app.CompanyName), true);
+            }
         }
     }
 }

@@ -360,9 +360,6 @@ namespace CynoRia
                     if (canAccessOffline)
                     {
                         CurrentConnectionState = ConnectionState.Offline;
-                        // The setter above already raises this event when the state changes, so
-                        // the handler may be notified twice.
-                        _loginEventHandler?.OnConnectionStateChanged(ConnectionState.Offline);
                     }
 
                     return canAccessOffline;

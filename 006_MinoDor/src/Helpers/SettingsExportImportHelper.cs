@@ -267,10 +267,8 @@ namespace MinoDor.Helpers
         {
             var metaData = new SettingsExportMetaData(appInfo.Version, appInfo.AppId);
             var json = System.Text.Json.JsonSerializer.Serialize(metaData);
-            // This writes to the current working directory, not a temp folder, before the file is
-            // copied into the archive.
-            File.WriteAllText("SettingsMetaData.json", json);
-            archive.CreateEntryFromFile("SettingsMetaData.json", "SettingsMetaData.json");
+            using (var writer = new StreamWriter(archive.CreateEntry("SettingsMetaData.json").Open()))
+                writer.Write(json);
         }
 
         /// <summary>

@@ -129,9 +129,8 @@ public sealed class ConnectButton : Button
     static void OnGlyphFillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var connectButton = (ConnectButton)d;
-        // Re-applies the current state without transitions, but the Fill itself is only set by
-        // UpdateGlyphColorBasedOnState, so a new brush shows only after the next state change or
-        // template apply.
+        // Puts the new brush on the glyph and re-applies the current state without transitions.
+        connectButton.UpdateGlyphColorBasedOnState();
         VisualStateManager.GoToState(connectButton, connectButton.ConnectionState.ToString(), useTransitions:false);
     }
     public override void OnApplyTemplate()

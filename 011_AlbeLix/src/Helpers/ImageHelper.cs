@@ -337,9 +337,9 @@ public static class ImageHelper
             encoder.Frames.Add( BitmapFrame.Create( bitmap ) );
 
             // Save
-            using var stream = new FileStream( outputPath, FileMode.Create, FileAccess.Write, FileShare.None );
-            // This encode path always overwrites an existing file because of FileMode.Create,
-            // regardless of the overwrite flag.
+            // With overwrite=false, CreateNew throws when the target exists, which the catch turns
+            // into null, as with File.Copy above.
+            using var stream = new FileStream( outputPath, overwrite ? FileMode.Create : FileMode.CreateNew, FileAccess.Write, FileShare.None );
             encoder.Save( stream );
 
             return outputPath;

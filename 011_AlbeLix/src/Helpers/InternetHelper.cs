@@ -48,8 +48,7 @@ namespace AlbeLix.Helpers
 
         /// <summary>
         /// Tries the registered default browser first, then the shell, then Edge (Windows 11 and
-        /// later only), then Internet Explorer. Returns false only when the Internet Explorer
-        /// attempt itself throws.
+        /// later only), then Internet Explorer. Returns false when no browser could be started.
         /// </summary>
         public static bool OpenUrl(string website)
         {
@@ -106,8 +105,6 @@ namespace AlbeLix.Helpers
                         if (!string.IsNullOrEmpty(pf) && File.Exists(pf))
                         {
                             Process.Start(pf, QuoteArgument(website));
-                            // If Internet Explorer is not found, control falls through to the
-                            // final return true even though no browser was started.
                             return true;
                         }
                     }
@@ -115,6 +112,7 @@ namespace AlbeLix.Helpers
                     {
                         return false;
                     }
+                    return false;
                 }
             }
             return true;

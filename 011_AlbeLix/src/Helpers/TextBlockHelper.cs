@@ -241,11 +241,10 @@ namespace AlbeLix.Helpers
                 {
                     textBlock.ToolTip = textBlock.GetPlainText();
                 }
-                else
+                else if (textBlock.ReadLocalValue(_originalToolTipPropertyKey.DependencyProperty) != DependencyProperty.UnsetValue)
                 {
-                    // Restores the stored OriginalToolTip. That value stays null unless
-                    // AutoToolTipWhenTrimmed was set to true, so with detection alone a trimming
-                    // TextBlock's ToolTip is set to null on each check.
+                    // Restores the OriginalToolTip stored when AutoToolTipWhenTrimmed was set to
+                    // true; with detection alone the TextBlock's own ToolTip is left as it is.
                     textBlock.ToolTip = GetOriginalToolTip(textBlock);
                 }
             }

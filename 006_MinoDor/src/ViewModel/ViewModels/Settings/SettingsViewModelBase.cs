@@ -563,20 +563,22 @@ namespace MinoDor.ViewModel.ViewModels.Settings
         }
 
         /// <summary>
-        /// Flags are tested in the order SameMajor, Newer, Older, ExactSame, All, and the first
-        /// flag that is set decides the result. A value with several flags therefore behaves like
-        /// its earliest one in this order. Convert.ToInt32 rounds to the nearest integer and sends
-        /// halves to the even value. So with SameMajor, 2.4 against 2.0 gives 2 and 2 and is
-        /// accepted, while 2.6 against 2.4 gives 3 and 2 and is rejected.
+        /// All accepts every version. Otherwise the flags are tested in the order SameMajor, Newer,
+        /// Older, ExactSame, and the first flag that is set decides the result. A value with
+        /// several flags therefore behaves like its earliest one in this order. SameMajor compares
+        /// the whole-number parts, so 2.4 and 2.6 match while 1.6 and 2.0 do not.
         /// </summary>
         protected virtual bool CheckVersionCompatiblity(Model.Enums.VersionCompatibility versionCompatibility, double settingsVersion, double currentAppVersion)
         {
-            // OPTION 1: Major
-            if (versionCompatibility.HasFlag(Model.Enums.VersionCompatibility.SameMajor))
+            // OPTION 5: All, tested first because it contains SameMajor
+            if (versionCompatibility.HasFlag(Model.Enums.VersionCompatibility.All))
             {
-                // This compares the rounded versions, not the truncated ones. For example, 1.6
-                // counts as major 2.
-                return Convert.ToInt32(settingsVersion) == Convert.ToInt32(currentAppVersion);
+                return true;
+            }
+            // OPTION 1: Major
+            else if (versionCompatibility.HasFlag(Model.Enums.VersionCompatibility.SameMajor))
+            {
+                return Math.Truncate(settingsVersion) == Math.Truncate(currentAppVersion);
             }
             // OPTION 2: Newer
             else if (versionCompatibility.HasFlag(Model.Enums.VersionCompatibility.Newer))
@@ -594,11 +596,6 @@ namespace MinoDor.ViewModel.ViewModels.Settings
             else if (versionCompatibility.HasFlag(Model.Enums.VersionCompatibility.ExactSame))
             {
                 return settingsVersion == currentAppVersion;
-            }
-            // OPTION 5: All
-            else if (versionCompatibility.HasFlag(Model.Enums.VersionCompatibility.All))
-            {
-                return true;
             }
             else
             {
@@ -737,11 +734,11 @@ namespace MinoDor.ViewModel.ViewModels.Settings
 
             // trying to get SystemInformations
             _collectSystemInformationOngoing = true;
-            // This continuation has no scheduler, so it runs on a thread-pool thread. task1.Result
-            // throws if WriteSysInfoToFile faulted.
+            // This continuation has no scheduler, so it runs on a thread-pool thread. A faulted
+            // task takes the error branch.
             exportTask.ContinueWith((task1) =>
             {
-                if (task1.Result)
+                if (!task1.IsFaulted && task1.Result)
                 {
                     string successInfo = Application.Current.TryFindResource("MinoDor.SupportSettings.SystemInfoCollectionSucces") as string;
                     if (!string.IsNullOrEmpty(successInfo))
