@@ -117,5 +117,44 @@ namespace Tests
             Assert.Equal(address + "/IsOnline.txt?x={0}", RemoteHostSetting.Resolve("https://status.example/IsOnline.txt?x={0}"));
             Assert.Equal("https://unlisted.example/a", RemoteHostSetting.Resolve("https://unlisted.example/a"));
         }
+
+        [Fact]
+        public void Log_TwoLogs_RestartAndShutdownOfTheNamedOneLeaveTheOtherRunning()
+        {
+            using var temp = new TempFolder();
+            var first = new Log(null, "1", CytaLinLevel.Info, temp.File("first.log"), loggerName: "first-" + Guid.NewGuid());
+            var second = new Log(null, "1", CytaLinLevel.Info, temp.File("second.log"));
+            first.Unlock();
+            second.Info("second-after-unlock");
+            second.Unlock();
+            // The first keeps its own repository across the restart, so its lines stay out of the default one's buffer.
+            first.Info("first-after-unlock");
+            first.Lock();
+            first.Shutdown();
+            second.Info("second-after-shutdown");
+            var items = second.FetchBufferedLogItems();
+            second.Shutdown();
+
+            Assert.Contains(items, i => i.Contains("second-after-unlock"));
+            Assert.Contains(items, i => i.Contains("second-after-shutdown"));
+            Assert.DoesNotContain(items, i => i.Contains("first-after-unlock"));
+        }
+
+        [Fact]
+        public void Log_BufferedLines_AreKeptAcrossUnlockAndLock()
+        {
+            using var temp = new TempFolder();
+            var log = new Log(null, "1", CytaLinLevel.Info, temp.File("k.log"), loggerName: "kept-" + Guid.NewGuid());
+            log.Info("before-unlock");
+            log.Unlock();
+            log.Info("while-unlocked");
+            log.Lock();
+            log.Info("after-lock");
+            var items = log.FetchBufferedLogItems();
+            log.Shutdown();
+
+            Assert.Contains(items, i => i.Contains("before-unlock"));
+            Assert.Contains(items, i => i.Contains("while-unlocked"));
+        }
     }
 }

@@ -168,5 +168,28 @@ namespace Tests
                 service.ShowConfirmationAsync(new DialogTexts("Sure?"), new ConfirmationDialogArgs<int>(DialogCancelOptions.None, 4, 4)));
             Assert.Null(service.Args);
         }
+
+        [Fact]
+        public async Task DontShowAgain_ToolTipWithoutCaption_IsKept()
+        {
+            var service = new RecordingDialogService(new Language("en-US", null));
+
+            await service.BuildAlert().WithTexts("Note").WithDontShowAgainOption(() => _dontShowAgain, toolTip: "Only a tip").ShowAsync();
+            Assert.Equal("Only a tip", service.Texts.DontShowAgainExplanation);
+            Assert.Equal("Don't show this again", service.Texts.DontShowAgainCaption);
+        }
+
+        [Fact]
+        public async Task DontShowAgainUnlessAnswer_TheNamedAnswerClearsTheFlag_OthersKeepIt()
+        {
+            var service = new RecordingDialogService(new Language("en-US", null));
+
+            // The recording service answers with the deny value, false.
+            _dontShowAgain = true;
+            await service.BuildConfirmation().WithTexts("Sure?").WithDontShowAgainUnlessAnswerOption(() => _dontShowAgain, true, "Never again").ShowAsync();
+            Assert.True(_dontShowAgain);
+            await service.BuildConfirmation().WithTexts("Sure?").WithDontShowAgainUnlessAnswerOption(() => _dontShowAgain, false, "Never again").ShowAsync();
+            Assert.False(_dontShowAgain);
+        }
     }
 }

@@ -90,8 +90,8 @@ namespace CytaLin
             
             try
             {
-                // Flush is awaited on a pool thread with a 5 second cap, so a stuck flush delays
-                // shutdown by at most that long; its failures are swallowed.
+                // Flush is awaited on a pool thread for at most 5 seconds; its failures are
+                // swallowed.
                 Task.Run(async () =>
                 {
                     await Flush();
@@ -102,8 +102,8 @@ namespace CytaLin
                 // ignored
             }
             
-            // Runs even when the flush timed out, so queued events still pending at that moment
-            // may be lost.
+            // Runs even when the flush timed out; closing the file appender drains its queue
+            // first, so queued events are still written.
             _logger.Shutdown();
         }
 

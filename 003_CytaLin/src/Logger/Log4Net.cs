@@ -83,7 +83,8 @@ namespace CytaLin.Logger
             int bufferedLogItemsCount = 50,
             int maximumTargetCount = -1,
             int maximumTargetSize = -1,
-            string loggerName = "Log4Net")
+            string loggerName = "Log4Net",
+            IEnumerable<string> bufferedItems = null)
         {
             _currentLogLevel = cytaLinLevel;
             _bufferedLogItemsCount = bufferedLogItemsCount;
@@ -112,14 +113,15 @@ namespace CytaLin.Logger
 
             Hierarchy hierarchy;
             // The default name uses log4net's default repository; any other name creates a new
-            // one, and CreateRepository fails if that name already exists.
+            // one on the first start, and CreateRepository fails if that name already exists;
+            // restarts reuse it.
             if (loggerName == Log.DEFAULT_LOGGER_NAME)
             {
                 hierarchy = (Hierarchy)LogManager.GetRepository();    
             }
             else
             {
-                hierarchy = (Hierarchy)LogManager.CreateRepository(loggerName, typeof(Hierarchy));
+                hierarchy = (Hierarchy)(_log?.Logger.Repository ?? LogManager.CreateRepository(loggerName, typeof(Hierarchy)));
             }
             
 
@@ -144,7 +146,7 @@ namespace CytaLin.Logger
             _traceAppender = new log4net.Appender.TraceAppender();
             _traceAppender.Layout = patternLayout;
 
-            _queueAppender = new Log4NetQueueAppender(_bufferedLogItemsCount);
+            _queueAppender = new Log4NetQueueAppender(_bufferedLogItemsCount, bufferedItems);
             _queueAppender.Layout = patternLayout;
 
             hierarchy.Root.AddAppender(_traceAppender);
@@ -169,8 +171,7 @@ namespace CytaLin.Logger
         {
             _status = CytaLinStatus.ShuttingDown;
 
-            // This always targets the default repository, even when Startup created a named one.
-            Hierarchy hierarchy = (Hierarchy)LogManager.GetRepository();
+            Hierarchy hierarchy = (Hierarchy)_log.Logger.Repository;
             hierarchy.Root.RemoveAllAppenders();
 
             if (_rollingFileAppender != null)
@@ -185,8 +186,7 @@ namespace CytaLin.Logger
                 _queueAppender = null;
             }
 
-            // LogManager.Shutdown affects all repositories in the process, not just this logger's.
-            LogManager.Shutdown();
+            hierarchy.Shutdown();
 
             _status = CytaLinStatus.Off;
         }
@@ -212,12 +212,12 @@ namespace CytaLin.Logger
             if(!IsLoggerRunning())
                 return;
             
+            // The lines buffered before the restart are handed on to the new in-memory buffer.
+            var bufferedItems = FetchBufferedLogItems();
             Shutdown();
             _lockingModel = lockingModel;
             _status = CytaLinStatus.Starting;
-            // The logger name is not passed back, so a restart always uses the default name and
-            // repository.
-            StartupInternal(_appInformation, _lockingModel, _currentLogLevel, _currentTarget, _bufferedLogItemsCount, _maximumTargetCount, _maximumTargetSize);
+            StartupInternal(_appInformation, _lockingModel, _currentLogLevel, _currentTarget, _bufferedLogItemsCount, _maximumTargetCount, _maximumTargetSize, _log.Logger.Name, bufferedItems);
         }
 
         public List<string> FetchBufferedLogItems()

@@ -120,17 +120,26 @@ namespace TordeLio.Abstractions.Services
 		
         public async Task<TSetting?> ShowAsync()
         {
+            TSetting? answer;
             switch (CallMode)
             {
                 case DialogCallMode.Alert:
                     // Only alert builders are created as DialogBuilder<bool>, so this cast from
                     // bool? matches TSetting?.
-                    return (TSetting?)(object)await InternalShowAlertAsync();
+                    answer = (TSetting?)(object)await InternalShowAlertAsync();
+                    break;
                 case DialogCallMode.Confirmation:
-                    return await InternalShowConfirmationAsync();
+                    answer = await InternalShowConfirmationAsync();
+                    break;
                 default:
                     throw new InvalidOperationException($"Unknown call mode {CallMode}.");
             }
+
+            // The answer given as ResetDsaOnAnswerValue clears the "don't show again" flag, so the
+            // dialog shows up anew next time.
+            if (answer.HasValue && answer.Equals(ResetDsaOnAnswerValue))
+                DontShowAgainAccessor?.Set(false);
+            return answer;
         }
 
         private async Task<bool?> InternalShowAlertAsync()

@@ -239,10 +239,9 @@ public static class DialogBuilderStageExtensions
         Guard.ThrowIfNull(dontShowAgainAccessor);
         var builder = (DialogBuilder<TSetting>) stage;
         builder.DontShowAgainAccessor = dontShowAgainAccessor;
-        // The tool tip is applied only together with a caption, so a tool tip passed with a null
-        // caption is silently dropped. The null-forgiving Texts access requires a texts stage to
-        // have run first, which the staged interfaces enforce.
-        if (caption != null)
+        // A caption or a tool tip given alone replaces only its own text. The null-forgiving Texts
+        // access requires a texts stage to have run first, which the staged interfaces enforce.
+        if (caption != null || toolTip != null)
             builder.Texts = builder.TextFactory.Clone(builder.Texts!, newDontShowAgainCaption: caption, newDontShowAgainExplanation: toolTip);
         return (TNextStage) stage;
     }
@@ -275,7 +274,7 @@ public static class DialogBuilderStageExtensions
         
         var builder = (DialogBuilder<TSetting>) stage;
         // A key that resolves to an empty translation yields null, which leaves the existing
-        // caption in place; a resolved tool tip is dropped unless the caption also resolved.
+        // text in place.
         return stage.WithDontShowAgainOption(
             dontShowAgainAccessor,
             builder.TextFactory.GetFormattedTextFromResource(captionResKey, args),
@@ -285,13 +284,13 @@ public static class DialogBuilderStageExtensions
 
     /// <summary>
     /// Sets the custom "don't show this dialog again" accessor (allows to set it hidden inside your data object) to be cleared when
-    /// the answer is not the given value, so dialog will show up anew, in such a case.
+    /// the answer is the given value, so dialog will show up anew, in such a case.
     /// </summary>
     /// <typeparam name="TNextStage">The next builder stage type.</typeparam>
     /// <typeparam name="TSetting">The type of the return setting of this dialog.</typeparam>
     /// <param name="stage">The current builder stage.</param>
     /// <param name="dontShowAgainAccessor">The don't show this dialog again custom accessor.</param>
-    /// <param name="answerToResetOn">The answer with that ~AskAgainAccessor is set to false (other asnwers lets the dialog appear again).</param>
+    /// <param name="answerToResetOn">The answer with that ~DontShowAgainAccessor is set to false, so the dialog appears again (other answers keep it).</param>
     /// <param name="caption">The don't show this dialog again caption.</param>
     /// <param name="toolTip">The don't show this dialog again super tool tip.</param>
     /// <returns>The next builder stage.</returns>
@@ -312,13 +311,13 @@ public static class DialogBuilderStageExtensions
 
     /// <summary>
     /// Sets the custom "don't show this dialog again" accessor (allows to set it hidden inside your data object) to be cleared when
-    /// the answer is not the given value, so dialog will show up anew, in such a case.
+    /// the answer is the given value, so dialog will show up anew, in such a case.
     /// </summary>
     /// <typeparam name="TNextStage">The next builder stage type.</typeparam>
     /// <typeparam name="TSetting">The type of the return setting of this dialog.</typeparam>
     /// <param name="stage">The current builder stage.</param>
     /// <param name="dontShowAgainAccessor">The don't show this dialog again custom accessor.</param>
-    /// <param name="answerToResetOn">The answer with that ~AskAgainAccessor is set to false (other asnwers lets the dialog appear again).</param>
+    /// <param name="answerToResetOn">The answer with that ~DontShowAgainAccessor is set to false, so the dialog appears again (other answers keep it).</param>
     /// <param name="captionResKey">The don't show this dialog again caption resource key.</param>
     /// <param name="toolTipResKey">The don't show this dialog again super tool tip resource key.</param>
     /// <param name="args">An optional set of parameters for native .NET string formatting.</param>

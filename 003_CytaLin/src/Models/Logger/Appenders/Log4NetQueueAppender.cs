@@ -16,9 +16,11 @@ namespace CytaLin.Models.Logger.Appenders
     {
         private readonly FixedSizeQueue<string> _queue;
 
-        public Log4NetQueueAppender(int capacity)
+        public Log4NetQueueAppender(int capacity, IEnumerable<string> bufferedItems = null)
         {
             _queue = new FixedSizeQueue<string>(capacity);
+            foreach (var item in bufferedItems ?? Enumerable.Empty<string>())
+                _queue.Enqueue(item);
         }
 
         protected override bool RequiresLayout => true;
