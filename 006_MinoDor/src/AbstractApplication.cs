@@ -1817,8 +1817,8 @@ namespace MinoDor
         #region Login
 
         /// <summary>
-        /// These are async void: each shuts the app down once the test and its clean-up have run.
-        /// Their exceptions go to the dispatcher's handler.
+        /// These are async void: each shuts the app down once the test and its clean-up have run,
+        /// or have failed. Their exceptions go to the dispatcher's handler.
         /// </summary>
         protected virtual async void OnTestLoginMode()
         {
@@ -1827,9 +1827,15 @@ namespace MinoDor
             AppInformation.Purpose = Purpose.Subscription;
             AppInformation.CompanyName = "Obrotia-Test";
 
-            await StartLoginTest();
-            await ClearLoginAndRegistration();
-            Shutdown();
+            try
+            {
+                await StartLoginTest();
+                await ClearLoginAndRegistration();
+            }
+            finally
+            {
+                Shutdown();
+            }
         }
 
         protected virtual async void OnTestLoginOnlyMode()
@@ -1839,9 +1845,15 @@ namespace MinoDor
             AppInformation.Purpose = Purpose.Subscription;
             AppInformation.CompanyName = "Obrotia-Test";
 
-            await StartLoginTest();
-            await ClearLoginAndRegistration();
-            Shutdown();
+            try
+            {
+                await StartLoginTest();
+                await ClearLoginAndRegistration();
+            }
+            finally
+            {
+                Shutdown();
+            }
         }
 
         private static async Task StartLoginTest()
@@ -1882,17 +1894,22 @@ namespace MinoDor
             AppInformation.Purpose = Purpose.Shareware;
             AppInformation.CompanyName = "Obrotia-Test";
 
-            PrinoTiaFacade.Compose(AppInformation, Log, Language, PrinoTiaType.Full);
-            await PrinoTiaFacade.StartRegistration();
-
-            string testDirectory = ApplicationPathHelper.GetCompanyLocalAppDataPath(AppInformation.CompanyName);
-
-            if (Directory.Exists(testDirectory))
+            try
             {
-                Directory.Delete(testDirectory, true);
-            }
+                PrinoTiaFacade.Compose(AppInformation, Log, Language, PrinoTiaType.Full);
+                await PrinoTiaFacade.StartRegistration();
 
-            Shutdown();
+                string testDirectory = ApplicationPathHelper.GetCompanyLocalAppDataPath(AppInformation.CompanyName);
+
+                if (Directory.Exists(testDirectory))
+                {
+                    Directory.Delete(testDirectory, true);
+                }
+            }
+            finally
+            {
+                Shutdown();
+            }
         }
 
         #endregion Registration
