@@ -81,8 +81,9 @@ namespace SollaVan.Model.Analytics.Remote
             var result = await InternetHelper.GetRequest(RemoteHostSetting.Resolve(Api), parameter, 15000);
             
             // Only the response "true" (any casing) records the tag; "false" leaves it unrecorded,
-            // so it is sent again next time. Any other non-empty text makes bool.Parse throw.
-            if (!string.IsNullOrEmpty(result) && bool.Parse(result))
+            // so it is sent again next time. Any other text is treated like "false".
+            bool confirmed;
+            if (!string.IsNullOrEmpty(result) && bool.TryParse(result, out confirmed) && confirmed)
                 TrackPromoTag(appInformation);
         }
 
