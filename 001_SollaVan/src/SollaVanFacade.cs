@@ -76,9 +76,8 @@ namespace SollaVan
 
         public static string AnalyticsFormatter(string message)
         {
-            // The message is used as the format string, so braces in it can make string.Format
-            // throw.
-            return string.Format("Analytics: " + message);
+            // The message is passed as an argument, so braces in it are kept as they are.
+            return string.Format("Analytics: {0}", message);
         }
 
         /// <summary>
