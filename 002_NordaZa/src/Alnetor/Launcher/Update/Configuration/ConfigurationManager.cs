@@ -19,7 +19,8 @@ namespace Alnetor.Launcher.Update.Configuration
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             try
             {
-                using (TextWriter writer = new StreamWriter(ConfigurationFile))
+                UriBuilder uri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
+                using (TextWriter writer = new StreamWriter(Path.Combine(Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path)), ConfigurationFile)))
                 {
                     serializer.Serialize(writer, details);
                 }
