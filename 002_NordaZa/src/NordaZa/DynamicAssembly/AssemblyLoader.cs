@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 
 namespace NordaZa.DynamicAssembly
@@ -7,7 +8,7 @@ namespace NordaZa.DynamicAssembly
     {
         public Assembly LoadAssembly(string assemblyDirectory, string assemblyFilename)
         {
-            return AppDomain.CurrentDomain.Load(assemblyFilename);
+            return Assembly.LoadFrom(Path.Combine(assemblyDirectory, assemblyFilename));
         }
     }
 }
