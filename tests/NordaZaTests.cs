@@ -15,7 +15,7 @@ namespace Tests
     public class NordaZaTests
     {
         private const string AppSource =
-            "class App { static void Main(string[] a) { System.IO.File.WriteAllText(System.AppDomain.CurrentDomain.BaseDirectory + \"started.txt\", string.Join(\" \", a)); } }";
+            "class App { static void Main(string[] a) { System.IO.File.WriteAllLines(System.AppDomain.CurrentDomain.BaseDirectory + \"args.txt\", a); System.IO.File.WriteAllText(System.AppDomain.CurrentDomain.BaseDirectory + \"started.txt\", string.Join(\" \", a)); } }";
 
         private static readonly Lazy<string> _app = new Lazy<string>(() =>
         {
@@ -129,6 +129,18 @@ namespace Tests
             Run(temp, "-restart -timeoutSeconds=1");
 
             Assert.Equal("-showRegistration", StartedWith(temp));
+        }
+
+        [Fact]
+        public void Start_PassesAnArgumentWithSpacesOnAsOneArgument()
+        {
+            using var temp = new TempFolder();
+            Layout(temp, "Program");
+
+            Run(temp, "-file \"My Pictures/cat.png\"");
+
+            StartedWith(temp);
+            Assert.Equal(new[] { "-file", "My Pictures/cat.png" }, File.ReadAllLines(Path.Combine(temp.File("Program"), "args.txt")));
         }
     }
 }

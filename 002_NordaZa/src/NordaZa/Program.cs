@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 
 namespace NordaZa
@@ -53,8 +54,34 @@ namespace NordaZa
                 new ProcessStartInfo
                 {
                     FileName = updateConfiguration.ExecutablePath,
-                    Arguments = args.Length > 0 ? args.Aggregate((current, s) => current + " " + s) : ""
+                    Arguments = args.Length > 0 ? args.Select(QuoteArgument).Aggregate((current, s) => current + " " + s) : ""
                 });
+        }
+
+        private static string QuoteArgument(string arg)
+        {
+            if (arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
+            {
+                return arg;
+            }
+
+            StringBuilder builder = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in arg)
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+
+                builder.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
+                backslashes = 0;
+                builder.Append(c);
+            }
+
+            builder.Append('\\', backslashes * 2).Append('"');
+            return builder.ToString();
         }
 
         private static void HandleRestart(string[] args, UpdateConfiguration configuration)
@@ -186,6 +213,7 @@ namespace NordaZa
         {
             string fullExecutablePath = Path.GetFullPath(executablePath);
             Process[] processes = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(fullExecutablePath));
+            bool found = false;
 
             foreach (Process process in processes)
             {
@@ -204,7 +232,7 @@ namespace NordaZa
 
                     if (String.Equals(Path.GetFullPath(processPath), fullExecutablePath, StringComparison.OrdinalIgnoreCase))
                     {
-                        return true;
+                        found = true;
                     }
                 }
                 catch
@@ -217,7 +245,7 @@ namespace NordaZa
                 }
             }
 
-            return false;
+            return found;
         }
 
     }
