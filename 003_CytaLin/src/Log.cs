@@ -359,9 +359,9 @@ namespace CytaLin
 
             foreach (System.Reflection.PropertyInfo prp in props)
             {
-                // A null value of such a property would make the recursive o.GetType() throw,
-                // which the caller's catch turns into one error line.
-                if ((prp.PropertyType.Module.ScopeName != "CommonLanguageRuntimeLibrary"))
+                // A null value of such a property is not descended into; it is printed as an
+                // empty value below.
+                if ((prp.PropertyType.Assembly != typeof(object).Assembly) && prp.GetValue(o, null) != null)
                 {
                     // Only the immediate parent type name is passed, so a two-level nesting yields
                     // "Parent.Child.Prop", never the full path.
@@ -477,7 +477,7 @@ namespace CytaLin
                     // no name leaves the message unchanged.
                     if (eventId.Id != 0 || !string.IsNullOrEmpty(eventId.Name))
                     {
-                        message = $"[{eventId:Id}_{eventId.Name}] {message}";
+                        message = $"[{eventId.Id}_{eventId.Name}] {message}";
                     }
 
                     switch (logLevel)
