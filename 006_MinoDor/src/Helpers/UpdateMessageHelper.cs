@@ -20,9 +20,10 @@ namespace MinoDor.Helpers
 
                 string text;
                 string caption = Application.Current.TryFindResource("MinoDor.DefaultDownloadUpdateManuallyHandler.Title") as string;
-                // Concatenation happens before the check below, so a missing title resource still
-                // yields " - " plus the program name and is not caught as empty.
-                caption = programName + " - " + caption;
+                // The program name is only prefixed when the title resource is found, so a missing
+                // title resource is still caught as empty by the check below.
+                if (!string.IsNullOrWhiteSpace(caption))
+                    caption = programName + " - " + caption;
 
                 if (string.IsNullOrWhiteSpace(version))
                 {
