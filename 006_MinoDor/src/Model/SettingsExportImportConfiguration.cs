@@ -14,8 +14,8 @@ namespace MinoDor.Model
         public SettingsExportImportConfiguration(VersionCompatibility versionCompatibility, Dictionary<string, List<string>> folders = null, List<string> files = null)
         {
             VersionCompatibility = versionCompatibility;
-            Folders = folders;
-            Files = files;
+            Folders = folders ?? Folders;
+            Files = files ?? Files;
         }
     }
 }
