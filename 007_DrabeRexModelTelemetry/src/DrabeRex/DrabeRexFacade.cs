@@ -235,7 +235,7 @@ namespace DrabeRex
 
             // A debug-mode skip and a real delivery both report Ok, so callers cannot tell them
             // apart.
-            if (_appInformation.DebugMode) return TelemetrySendStatus.Ok;
+            if (_appInformation?.DebugMode == true) return TelemetrySendStatus.Ok;
 
             try
             {
@@ -267,7 +267,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return TelemetrySendStatus.Ok;
+            if (_appInformation?.DebugMode == true) return TelemetrySendStatus.Ok;
 
             return await SendEventTelemetryAsync(eventCategory, eventAction, null, 0, null, eventNonInteraction);
         }
@@ -283,7 +283,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return TelemetrySendStatus.Ok;
+            if (_appInformation?.DebugMode == true) return TelemetrySendStatus.Ok;
 
             try
             {
@@ -311,7 +311,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return TelemetrySendStatus.Ok;
+            if (_appInformation?.DebugMode == true) return TelemetrySendStatus.Ok;
 
             return SendEventTelemetry(eventCategory, eventAction, null, 0, null, eventNonInteraction);
         }
@@ -326,7 +326,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return;
+            if (_appInformation?.DebugMode == true) return;
 
             try
             {
@@ -350,7 +350,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return;
+            if (_appInformation?.DebugMode == true) return;
 
             AddLocalEventTelemetry(eventCategory, eventAction, null, 0, null, eventNonInteraction);
         }
@@ -384,7 +384,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return TelemetrySendStatus.Ok;
+            if (_appInformation?.DebugMode == true) return TelemetrySendStatus.Ok;
 
             try
             {
@@ -408,7 +408,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return;
+            if (_appInformation?.DebugMode == true) return;
 
             try
             {
@@ -450,7 +450,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return;
+            if (_appInformation?.DebugMode == true) return;
 
             try
             {
@@ -485,7 +485,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return;
+            if (_appInformation?.DebugMode == true) return;
 
             try
             {
@@ -505,7 +505,7 @@ namespace DrabeRex
         {
             CheckComposed();
 
-            if (_appInformation.DebugMode) return -1;
+            if (_appInformation?.DebugMode == true) return -1;
 
             try
             {
