@@ -40,8 +40,7 @@ public class LocalEndpointRequest
         // result is 91 + Route.GetHashCode().
         var hash = 13;
         if (!string.IsNullOrWhiteSpace(Route)) hash = (hash * 7) + Route.GetHashCode();
-        if (!string.IsNullOrWhiteSpace(AccessToken)) hash = (hash * 7) + AccessToken.GetHashCode();
-        if (Values != null) hash = (hash * 7) + Values.GetHashCode();
+        if (Values != null) hash = (hash * 7) + Values.Aggregate(0, (acc, kv) => acc ^ ((Values.Comparer.GetHashCode(kv.Key) * 31) + (kv.Value?.GetHashCode() ?? 0)));
 
         return hash;
     }
