@@ -190,7 +190,7 @@ namespace DrabeRex.Model.Telemetry
         private TelemetrySendStatus CheckLocalTelemetryRequest(Local.Models.LocalTelemetryContainer
             telemetryContainer)
         {
-            if (telemetryContainer.LocalTelemetryEventData?.Count == 0)
+            if ((telemetryContainer.LocalTelemetryEventData?.Count ?? 0) == 0)
                 return TelemetrySendStatus.NoData;
 
             // This order decides the reported reason: an empty store reports NoData even when
