@@ -28,7 +28,6 @@ namespace EasyLineArt.Services
     {
         private readonly ICytaLin _log;
         private readonly IMessageHub _messageHub;
-        private InferenceSession _session;
         private static readonly List<string> _tempFiles = new List<string>();
 
         public ImageProcessingService(ICytaLin log, IMessageHub messageHub)
@@ -47,12 +46,13 @@ namespace EasyLineArt.Services
             // rather than as a thrown exception.
             return await Task.Run(() =>
             {
+                Bitmap sourceBitmap = null;
                 try
                 {
                     progress?.Report(10);
-                    // The source file is opened here and disposed only on success; an exception
-                    // before the dispose leaves the bitmap to the finalizer.
-                    var sourceBitmap = new Bitmap(options.SourceImagePath);
+                    // The source file is opened here and disposed on every path, including
+                    // failures and cancellation.
+                    sourceBitmap = new Bitmap(options.SourceImagePath);
 
                     cancellationToken.ThrowIfCancellationRequested();
 
@@ -111,6 +111,10 @@ namespace EasyLineArt.Services
                 {
                     _log.Error("Image processing failed: " + ex.Message);
                     return new ProcessingResult { Success = false, ErrorMessage = ex.Message };
+                }
+                finally
+                {
+                    sourceBitmap?.Dispose();
                 }
             }, cancellationToken);
         }
@@ -224,9 +228,9 @@ namespace EasyLineArt.Services
             if (!File.Exists(modelPath))
                 throw new FileNotFoundException($"ONNX model not found at: {modelPath}");
 
-            // A new session is created on every call and stored in the field, replacing the
-            // previous one.
-            _session = new InferenceSession(modelPath);
+            // A new session is created on every call and disposed when the call ends, so a run
+            // still going never sees its session disposed by a later one.
+            using var session = new InferenceSession(modelPath);
 
             if (sourceImage == null) throw new ArgumentNullException(nameof(sourceImage));
             if (options == null) throw new ArgumentNullException(nameof(options));
@@ -234,7 +238,7 @@ namespace EasyLineArt.Services
             ct.ThrowIfCancellationRequested();
             progress?.Report(10);
 
-            var inputMeta = _session.InputMetadata.Values.First();
+            var inputMeta = session.InputMetadata.Values.First();
             // Takes dimension 2 of the model input as its square size, assuming NCHW layout. A
             // dynamic dimension (-1) or a shorter shape falls back to 1024.
             int inputSize = (inputMeta.Dimensions.Count() > 2 && inputMeta.Dimensions[2] > 0)
@@ -243,12 +247,12 @@ namespace EasyLineArt.Services
             var tensor = ImageConversionHelper.ApplyPreprocessing(sourceImage, inputSize);
             progress?.Report(40);
 
-            var inputName = _session.InputMetadata.Keys.First();
+            var inputName = session.InputMetadata.Keys.First();
             var inputs = new List<NamedOnnxValue> { NamedOnnxValue.CreateFromTensor(inputName, tensor) };
 
             progress?.Report(60);
 
-            using (var results = _session.Run(inputs))
+            using (var results = session.Run(inputs))
             {
                 // A Cancel during the model run ends here, before the page is made.
                 ct.ThrowIfCancellationRequested();
@@ -288,6 +292,7 @@ namespace EasyLineArt.Services
 
             ct.ThrowIfCancellationRequested();
 
+            using (lineArtBitmap)
             using (Mat matOriginal = BitmapConverter.ToMat(source))
             using (Mat matLineArt = BitmapConverter.ToMat(lineArtBitmap))
             using (Mat matGray = new Mat())
@@ -444,6 +449,10 @@ namespace EasyLineArt.Services
                 }
 
                 Bitmap finalBmp = BitmapConverter.ToBitmap(outputMat);
+                outputMat.Dispose();
+                labels.Dispose();
+                stats.Dispose();
+                centroids.Dispose();
 
                 if (progress != null) progress.Report(100);
                 return (finalBmp, colorRegistry);
