@@ -16,6 +16,7 @@ namespace EasyLineArt.View.Controls
         {
             InitializeComponent();
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
         #endregion
 
@@ -44,6 +45,14 @@ namespace EasyLineArt.View.Controls
                 // A cloned storyboard plays, leaving the resource instance untouched.
                 Storyboard clone = slideIn.Clone();
                 clone.Begin(ContentPanel);
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged -= OnViewModelPropertyChanged;
             }
         }
 
