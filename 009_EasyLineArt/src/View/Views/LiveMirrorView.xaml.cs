@@ -126,8 +126,8 @@ namespace EasyLineArt.View.Views
                 ViewModel.CanUndo = _strokeHistory.Count > 0;
             }
 
-            // ViewModel is dereferenced here even when the null check above skipped it.
-            if (!ViewModel.CanUndo)
+            // The empty state follows the history itself, so it is shown even without a view model.
+            if (_strokeHistory.Count == 0)
             {
                 // Only ever shown here; MouseDown is what hides it again.
                 EmptyStateView.Visibility = Visibility.Visible;
