@@ -423,9 +423,11 @@ namespace EasyLineArt.ViewModel.ViewModels
             {
                 return;
             }
-            // A new source is made on each run; the earlier one is replaced without being
-            // cancelled or disposed.
-            _cts = new CancellationTokenSource();
+            // A new source is made on each run; the earlier run is cancelled and disposes its
+            // own source when it ends.
+            _cts?.Cancel();
+            var cts = new CancellationTokenSource();
+            _cts = cts;
             IsProcessing = true;
             IsBusy = true;
             ProgressValue = 0;
@@ -441,7 +443,11 @@ namespace EasyLineArt.ViewModel.ViewModels
 
             try
             {
-                var result = await _processingService.ProcessAsync(options, progress, _cts.Token);
+                var result = await _processingService.ProcessAsync(options, progress, cts.Token);
+                if (!ReferenceEquals(cts, _cts))
+                {
+                    return;
+                }
 
                 if (result.Success)
                 {
@@ -461,9 +467,24 @@ namespace EasyLineArt.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
+                if (!ReferenceEquals(cts, _cts))
+                {
+                    return;
+                }
+
                 StatusText = _language.GetTranslation("EasyLineArt.PatternView.Error") + ": " + ex.Message;
                 _log.Error(ex.Message, ex);
                 IsProcessing = false;
+            }
+            finally
+            {
+                if (ReferenceEquals(cts, _cts))
+                {
+                    IsBusy = false;
+                    _cts = null;
+                }
+
+                cts.Dispose();
             }
         }
 
@@ -583,8 +604,16 @@ namespace EasyLineArt.ViewModel.ViewModels
                 : new PngBitmapEncoder();
 
             encoder.Frames.Add(BitmapFrame.Create(PreviewImage));
-            using var stream = File.Create(dlg.FileName);
-            encoder.Save(stream);
+            try
+            {
+                using var stream = File.Create(dlg.FileName);
+                encoder.Save(stream);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                StatusText = _language.GetTranslation("EasyLineArt.PatternView.Error") + ": " + ex.Message;
+                _log.Error(ex.Message, ex);
+            }
         }
 
         private void Print(object? _)
