@@ -90,7 +90,7 @@ namespace PrinoTia.Model.Registration.Remote
 
         private static string ApplyEncoding(string eMail)
         {
-            eMail = eMail.Replace("+", "%2B");
+            eMail = Uri.EscapeDataString(eMail);
             return eMail;
         }
 
@@ -187,7 +187,7 @@ namespace PrinoTia.Model.Registration.Remote
             var baseResponse = ParseBaseMeta(responseMeta, ref errorCode);
 
             if (baseResponse == null)
-                baseResponse = new SendActivationLinkResponse(ActivationLinkStatus.InvalidAccessToken, errorCode, responseMeta.Error.Message, responseMeta.Error.CustomerMessage, string.Empty, string.Empty);
+                baseResponse = new SendActivationLinkResponse(ActivationLinkStatus.ServerError, errorCode, responseMeta.Error.Message, responseMeta.Error.CustomerMessage, string.Empty, string.Empty);
             else // mostly right structure --> parse more info
             {
                 // A 201 normally carries status true. ParseBaseMeta then returns its "status was
