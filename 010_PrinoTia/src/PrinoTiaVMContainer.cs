@@ -57,12 +57,10 @@ namespace PrinoTia
 			}
 			else
 			{
-				// Duplicates are detected by declaring type and method name only, so a second
-				// instance of the same class never gets its callback registered; the first
-				// instance's callback keeps receiving events.
+				// Duplicates are detected by delegate equality (target and method), so each
+				// instance of the same class gets its own callback registered.
 				var found = _notificationReceiver[identifier]
-					.Select(r => r.Method.DeclaringType.FullName + "." + r.Method.Name)
-					.Any(m => m == callback.Method.DeclaringType.FullName + "." + callback.Method.Name);
+					.Any(r => r.Equals(callback));
 
 				if (!found)
 					_notificationReceiver[identifier].Add(callback);
