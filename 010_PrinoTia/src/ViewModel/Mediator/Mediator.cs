@@ -29,12 +29,11 @@ namespace PrinoTia.ViewModel.Mediator
             }
             else
             {
-                // A callback counts as a duplicate when declaring type and method name match, so a
-                // second instance of the same class cannot register the same handler under the
-                // same token. Its notifications only reach the first instance.
+                // A callback counts as a duplicate when target and method both match, so each
+                // instance of a class can register its own handler under the same token.
                 bool flag = false;
                 foreach (Action<object> current in PlDict[token])
-                    if (current.Method.DeclaringType.FullName + "." + current.Method.Name == callback.Method.DeclaringType.FullName + "." + callback.Method.Name)
+                    if (current == callback)
                         flag = true;
                 if (!flag)
                     PlDict[token].Add(callback);
@@ -42,8 +41,8 @@ namespace PrinoTia.ViewModel.Mediator
         }
 
         /// <summary>
-        /// Removal uses delegate equality, which needs the same target and method, unlike the
-        /// name-based duplicate check in Register.
+        /// Removal uses delegate equality, which needs the same target and method, like the
+        /// duplicate check in Register.
         /// </summary>
         public void Unregister(string token, Action<object> callback)
         {
