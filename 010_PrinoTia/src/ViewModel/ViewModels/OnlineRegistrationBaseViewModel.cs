@@ -242,7 +242,8 @@ namespace PrinoTia.ViewModel.ViewModels
                            LastName = LastName
                         };
 
-         if (string.IsNullOrWhiteSpace(instance.Email) || !string.Equals(Email, instance.Email))
+         if (string.IsNullOrWhiteSpace(instance.Email) || !string.Equals(Email, instance.Email) ||
+             !string.Equals(FirstName, instance.FirstName) || !string.Equals(LastName, instance.LastName))
          {
             instance.Email = Email;
             instance.FirstName = FirstName ?? instance.FirstName;
