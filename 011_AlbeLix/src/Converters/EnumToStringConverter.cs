@@ -26,7 +26,7 @@ namespace AlbeLix.Converters
             {
                 return GetTranslationKey(value, language);
             }
-            return GetName(value);
+            return value == null ? "" : GetName(value);
         }
 
         private static object GetName(object value)
