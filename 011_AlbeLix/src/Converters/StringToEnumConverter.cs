@@ -21,8 +21,10 @@ namespace AlbeLix.Converters
         private static object GetName(object value)
         {
             // Looks up the enum member's field so its DescriptionAttribute can be read. A value
-            // that matches no named member, such as combined flags, has no name and fails here.
-            FieldInfo fi = value.GetType().GetField(Enum.GetName(value.GetType(), value)!);
+            // that matches no named member, such as combined flags, has no name and is shown as its ToString text.
+            string? name = Enum.GetName(value.GetType(), value);
+            if (name == null) return value.ToString()!;
+            FieldInfo fi = value.GetType().GetField(name)!;
             
             var attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
             // Without a Description the plain member name is used, for example Red gives "Red".
