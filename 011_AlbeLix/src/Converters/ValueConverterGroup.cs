@@ -113,6 +113,9 @@ namespace AlbeLix.Converters
 
             if (e.Action is NotifyCollectionChangedAction.Add or NotifyCollectionChangedAction.Replace)
             {
+                if (e.Action == NotifyCollectionChangedAction.Replace)
+                    foreach (var item in e.OldItems!)
+                        _attributes.Remove((IValueConverter)item);
                 newItems = e.NewItems;
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
@@ -153,9 +156,10 @@ namespace AlbeLix.Converters
             ValueConversionAttribute? lastAttribute = null;
 
             // Checks that each converter's SourceType can accept the previous TargetType. The
-            // order comes from the dictionary's values, not from the Converters collection.
-            foreach (ValueConversionAttribute attribute in _attributes.Values)
+            // order comes from the Converters collection.
+            foreach (IValueConverter converter in _converters)
             {
+                ValueConversionAttribute attribute = _attributes[converter];
                 if (lastAttribute != null && !attribute.SourceType.IsAssignableFrom(lastAttribute.TargetType))
                 {
                     throw new InvalidOperationException("Consecutive converters' source and target types must match.");
