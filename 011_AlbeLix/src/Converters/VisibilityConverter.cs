@@ -113,9 +113,11 @@ namespace AlbeLix.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Unlike Convert, ConvertBack reads the parameter as a string name of an Option and
-            // falls back to the Option property.
-            if (!Enum.TryParse(parameter as string, out Option option))
+            // ConvertBack reads the parameter as an Option value or as a string name of an Option,
+            // and falls back to the Option property.
+            Option option;
+            if (parameter is Converters.Option optionParameter) option = optionParameter;
+            else if (!Enum.TryParse(parameter as string, out option))
             {
                 if (!Option.HasValue) throw new ArgumentException(parameter?.GetType().ToString() + " is not a valid Option", nameof(parameter));
                 option = Option.Value;
