@@ -167,6 +167,7 @@ namespace AlbeLix.Helpers
             if (key != null)
             {
                 var instPath32 = key.GetValue("InstallLocation")?.ToString();
+                key.Dispose();
                 // A registry entry whose InstallLocation is missing or points to a folder that no
                 // longer exists is skipped, so the 64-bit view still gets a chance.
                 if (Directory.Exists(instPath32)) return instPath32;
@@ -182,6 +183,7 @@ namespace AlbeLix.Helpers
                 if (key64 != null)
                 {
                     var instPath64 = key64.GetValue("InstallLocation")?.ToString();
+                    key64.Dispose();
                     if (Directory.Exists(instPath64)) return instPath64;
                 }
             }
@@ -197,10 +199,12 @@ namespace AlbeLix.Helpers
         {
             try
             {
-                var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view);
-                var uninstallKey = localKey.OpenSubKey(_registryEntryUninstall, write);
-                var programKey = uninstallKey?.OpenSubKey(id, write);
-                return programKey;
+                using (var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
+                using (var uninstallKey = localKey.OpenSubKey(_registryEntryUninstall, write))
+                {
+                    var programKey = uninstallKey?.OpenSubKey(id, write);
+                    return programKey;
+                }
             }
             catch (Exception e)
             {
