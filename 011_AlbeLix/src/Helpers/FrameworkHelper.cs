@@ -16,7 +16,7 @@ namespace AlbeLix.Helpers
             var net = new List<string>();
             try
             {
-                var baseKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP");
+                using var baseKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP");
 
                 var versionNames = baseKey.GetSubKeyNames();
 
@@ -41,14 +41,14 @@ namespace AlbeLix.Helpers
                         // and Full.
                         if (value >= 4)
                         {
-                            var versionKey = baseKey.OpenSubKey(name);
+                            using var versionKey = baseKey.OpenSubKey(name);
                             var subVersionNames = versionKey.GetSubKeyNames();
 
                             foreach (var subVersion in subVersionNames)
                             {
                                 try
                                 {
-                                    var subVersionKey = versionKey.OpenSubKey(subVersion);
+                                    using var subVersionKey = versionKey.OpenSubKey(subVersion);
 
                                     var version = (string)subVersionKey.GetValue("version", 0);
                                     // Keeps the first three characters. For example, "4.8.04084"
