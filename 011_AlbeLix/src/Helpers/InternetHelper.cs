@@ -152,6 +152,7 @@ namespace AlbeLix.Helpers
             var progId = defaultBrowserKey?.GetValue("Progid").ToString();
             if (!string.IsNullOrEmpty(progId))
             {
+                defaultBrowserKey?.Dispose();
                 defaultBrowserKey = Registry.ClassesRoot.OpenSubKey(progId + @"\shell\open\command");
                 var browserPath = defaultBrowserKey?.GetValue("").ToString();
                 if (!string.IsNullOrEmpty(browserPath))
@@ -163,6 +164,7 @@ namespace AlbeLix.Helpers
             }
             if (string.IsNullOrEmpty(browserExe))
             {
+                defaultBrowserKey?.Dispose();
                 defaultBrowserKey = Registry.ClassesRoot.OpenSubKey(@"http\shell\open\command", false);
                 var browserPath = defaultBrowserKey?.GetValue("").ToString();
                 if (!string.IsNullOrEmpty(browserPath))
@@ -172,6 +174,7 @@ namespace AlbeLix.Helpers
                         browserExe = exePath;
                 }
             }
+            defaultBrowserKey?.Dispose();
             return browserExe;
         }
 
