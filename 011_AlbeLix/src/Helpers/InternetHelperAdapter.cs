@@ -142,9 +142,8 @@ public sealed class InternetHelperAdapter : IInternetHelper, IDisposable
     public async Task<bool> IsOnline()
     {
         // For simple online / offline detection, the network status does not matter.
-        var status = await InternalCheckUrl( _config.PrimaryTestUrl ?? _config.SecondaryTestUrl );
-        // Only one URL is checked: the primary one or, if that is null, the secondary one. A blank
-        // but non-null primary is passed through unchanged.
+        var status = await InternalCheckUrl( string.IsNullOrWhiteSpace( _config.PrimaryTestUrl ) ? _config.SecondaryTestUrl : _config.PrimaryTestUrl );
+        // Only one URL is checked: the primary one or, if that is null or blank, the secondary one.
         return status.HasFlag( OnlineStatus.Online );
     }
 
@@ -325,6 +324,8 @@ public sealed class InternetHelperAdapter : IInternetHelper, IDisposable
             {
                 // Any exception, including cancellation and timeout, becomes an Error result here
                 // rather than propagating.
+                if( ex is OperationCanceledException && cancellationToken is { IsCancellationRequested: true } )
+                    ex = new OperationCanceledException( ex.Message, ex, cancellationToken.Value );
                 result = ex.ToResult<HttpResponseMessage, Exception>();
             }
 
@@ -433,8 +434,8 @@ public sealed class InternetHelperAdapter : IInternetHelper, IDisposable
                                          {
                                              // HttpClient reports its own timeout as
                                              // TaskCanceledException, so this branch catches
-                                             // timeouts, and also caller cancellations that arrive
-                                             // as that type.
+                                             // timeouts; caller cancellations arrive as
+                                             // OperationCanceledException.
                                              _log?.Warn(
                                                         "Timeout while checking online status for " + url,
                                                         ex );
