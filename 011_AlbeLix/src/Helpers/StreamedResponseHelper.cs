@@ -105,10 +105,15 @@ namespace AlbeLix.Helpers
                             }
                             else
                             {
-                                // The held characters turned out not to be the separator, so they
-                                // go out as ordinary text in their original order.
-                                AppendToBufferAndCallback(potentialSeparator, chunkBufferSB, chunkSizes, streamHandler);
+                                // The held characters turned out not to be the separator. The longest
+                                // tail that still begins the separator stays held; the rest goes out
+                                // as ordinary text in its original order.
+                                int keep = potentialSeparator.Length - 1;
+                                while (keep > 0 && !separator.StartsWith(potentialSeparator.Substring(potentialSeparator.Length - keep), StringComparison.Ordinal))
+                                    keep--;
+                                AppendToBufferAndCallback(potentialSeparator.Substring(0, potentialSeparator.Length - keep), chunkBufferSB, chunkSizes, streamHandler);
                                 detectedSeparatorSB.Clear();
+                                detectedSeparatorSB.Append(potentialSeparator, potentialSeparator.Length - keep, keep);
                             }
                         }
                         else
