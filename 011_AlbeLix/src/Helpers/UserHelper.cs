@@ -17,16 +17,16 @@ public static class UserHelper
 
         // Reads the interactive console user via WMI, which can differ from the identity running
         // this process.
-        ManagementClass oManagementClass = new ManagementClass("Win32_ComputerSystem");
-        ManagementObjectCollection oManagementObjectCollection = oManagementClass.GetInstances();
-        ManagementObjectCollection.ManagementObjectEnumerator enumerator = oManagementObjectCollection.GetEnumerator();
+        using ManagementClass oManagementClass = new ManagementClass("Win32_ComputerSystem");
+        using ManagementObjectCollection oManagementObjectCollection = oManagementClass.GetInstances();
+        using ManagementObjectCollection.ManagementObjectEnumerator enumerator = oManagementObjectCollection.GetEnumerator();
         // Only the first instance is read; the UserName property can be null when nobody is logged
-        // in, which makes the Split throw.
+        // in, in which case null is returned.
         enumerator.MoveNext();
         ManagementBaseObject oManagementBaseObject = enumerator.Current;
-        string userName = (string)(oManagementBaseObject["UserName"]);
+        string? userName = (string?)(oManagementBaseObject["UserName"]);
 
-        if(withoutDomain)
+        if(withoutDomain && userName != null)
         {
             var intherDomain = userName.Split('\\');
             user = intherDomain[intherDomain.Length - 1];
@@ -45,7 +45,7 @@ public static class UserHelper
     /// <param name="withoutDomain">if set to true [without domain].</param>
     public static string GetUserName(bool withoutDomain = false)
     {
-        var windowsIdentity = WindowsIdentity.GetCurrent();
+        using var windowsIdentity = WindowsIdentity.GetCurrent();
         // Falls back to Environment.UserName when the token name is empty.
         var userName = !string.IsNullOrEmpty(windowsIdentity.Name) ? windowsIdentity.Name : Environment.UserName;
 
