@@ -73,7 +73,7 @@ namespace AlbeLix.Helpers
         /// string.
         /// </summary>
         public static string GetLanguageResourceString(string resource)
-            => (string)Application.Current?.TryFindResource(resource);
+            => Application.Current?.TryFindResource(resource) as string;
 
         [Obsolete("Please use AlbeLix.DispatcherHelper instead")]
         public static void InvalidateCommands()
