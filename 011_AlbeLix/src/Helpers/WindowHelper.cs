@@ -37,7 +37,7 @@ public class WindowHelper
 
         // add a extra pixel, because making the window tiny big bigger, than the content is small, otherwise GridSplitter appear
         window.Width = content.MaxWidth > 0 && content.MaxWidth < content.DesiredSize.Width + 2 ? content.MaxWidth : content.DesiredSize.Width + 2;
-        content.Measure(new Size(content.ActualWidth, double.PositiveInfinity));
+        content.Measure(new Size(window.Width, double.PositiveInfinity));
 
         if (windowHasTitlebar)
         {
