@@ -169,11 +169,13 @@ public static class WindowsVersionHelper
         uint productId = 0; 
 
         var opSys = "SELECT OSArchitecture, Caption, BuildNumber, OperatingSystemSKU, CSDVersion, OSType, OtherTypeDescription, Version FROM Win32_OperatingSystem";
-        var searcher = new ManagementObjectSearcher(opSys);
+        using var searcher = new ManagementObjectSearcher(opSys);
+        using var results = searcher.Get();
 
         // If WMI returns several rows, the last one wins.
-        foreach (ManagementObject mo in searcher.Get())
+        foreach (ManagementObject mo in results)
         {
+            using var currentObject = mo;
             info.Revision = mo["OtherTypeDescription"]?.ToString();
             info.PlatformVersion = mo["Version"].ToString();
             info.ServicePack = mo["CSDVersion"]?.ToString();
