@@ -97,6 +97,7 @@ namespace Tests
             Assert.Equal("{\"status\":true}", parsed.Meta);
             Assert.Equal(string.Empty, parsed.Data);
             Assert.Equal(500, RemoteResponseParser.Parse(null).ResponseCode);
+            Assert.Equal(string.Empty, RemoteResponseParser.Parse(new RestResponse(new RestRequest()) { Content = "{\"meta\":{\"status\":true}}" }).Data);
         }
 
         [Fact]

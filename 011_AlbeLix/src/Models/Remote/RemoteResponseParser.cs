@@ -34,8 +34,8 @@ namespace AlbeLix.Models.Remote
                 JsonNode jsonMeta = jsonObj["meta"];
                 JsonNode jsonData = jsonObj["data"];
 
-                meta = JsonSerializer.Serialize(jsonMeta);
-                data = JsonSerializer.Serialize(jsonData);
+                meta = jsonMeta is null ? string.Empty : JsonSerializer.Serialize(jsonMeta);
+                data = jsonData is null ? string.Empty : JsonSerializer.Serialize(jsonData);
             }
             catch
             {
