@@ -22,8 +22,8 @@ namespace AlbeLix.Models
             bool result = false;
             try
             {
-                // OpenExisting throws when no event of this name exists, and that marks this
-                // caller as the first copy.
+                // OpenExisting throws when no event of this name exists, and then this caller
+                // tries to create it; only the caller that creates it is the first copy.
                 eventWaitHandle = EventWaitHandle.OpenExisting(eventName);
             }
             catch
@@ -32,8 +32,10 @@ namespace AlbeLix.Models
             }
 
             if (result)
+                eventWaitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, eventName, out result);
+
+            if (result)
             {
-                eventWaitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, eventName);
                 // A timeout of -1 waits forever, and executeOnlyOnce false re-arms the wait after
                 // each signal, so every later launch runs the command again.
                 ThreadPool.RegisterWaitForSingleObject(eventWaitHandle, WaitOrTimerCallback, command, -1, false);
