@@ -22,8 +22,8 @@ namespace PrinoTia.View.Windows
             DataContext = _registrationWindowViewModel;
 
             _registrationViewModel = PrinoTiaVMContainer.Get<IRegistrationViewModel>();
-            // Subscribed on a shared view model and never unsubscribed, so the view model keeps
-            // this window alive and calls Close on it again when the event fires later.
+            // Subscribed on a shared view model and unsubscribed in Window_Closed, so the view model
+            // does not keep this window alive after it closes.
             _registrationViewModel.CloseRegistrationWindowHandler += CloseRegistrationWindowHandler;
         }
         
@@ -38,6 +38,7 @@ namespace PrinoTia.View.Windows
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
+            _registrationViewModel.CloseRegistrationWindowHandler -= CloseRegistrationWindowHandler;
             _registrationWindowViewModel?.Close();
         }
     }
