@@ -447,8 +447,16 @@ namespace EasyLineArt.ViewModel.ViewModels
                 encoder = jpgEncoder;
             }
             encoder.Frames.Add(BitmapFrame.Create(exportBitmap));
-            using var fs = File.Create(dlg.FileName);
-            encoder.Save(fs);
+            try
+            {
+                using var fs = File.Create(dlg.FileName);
+                encoder.Save(fs);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                StatusText = _language.GetTranslation("EasyLineArt.PatternView.Error") + ": " + ex.Message;
+                _log.Error(ex.Message, ex);
+            }
         }
 
         private void Print(object obj)
