@@ -31,9 +31,11 @@ namespace AlbeLix.Converters
 
         private static object GetName(object value)
         {
-            // Throws for a value that is not a named enum member, because GetName returns null and
-            // the field lookup then fails.
-            var fi = value.GetType().GetField(Enum.GetName(value.GetType(), value));
+            // A value that is not a named enum member, such as combined flags, has no name and is
+            // shown as its ToString text.
+            var name = Enum.GetName(value.GetType(), value);
+            if (name == null) return value.ToString();
+            var fi = value.GetType().GetField(name);
             var attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
             if (attributes.Length > 0)

@@ -15,7 +15,7 @@ namespace AlbeLix.Converters
         {
             if (DebugHelper.IsDesignTime()) return value;
 
-            return GetName(value);
+            return value == null ? "" : GetName(value);
         }
 
         private static object GetName(object value)
