@@ -39,6 +39,7 @@ namespace MinoDor.ViewModel.ViewModels
 
         protected override void LanguageChanged(LanguageMeta newLanguage)
         {
+            base.LanguageChanged(newLanguage);
             InvokePropertyChanged(nameof(TitleText));
             InvokePropertyChanged(nameof(AlreadyPurchasedText));
         }
