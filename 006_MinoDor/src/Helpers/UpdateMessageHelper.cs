@@ -66,8 +66,9 @@ namespace MinoDor.Helpers
 
                 string text;
                 string caption = Application.Current.TryFindResource("MinoDor.DefaultDownloadUpdateHandler.Title") as string;
-                // As above, a missing title resource still leaves a non-empty caption.
-                caption = programName + " - " + caption;
+                // As above, the program name is only prefixed when the title resource is found.
+                if (!string.IsNullOrWhiteSpace(caption))
+                    caption = programName + " - " + caption;
 
                 if (string.IsNullOrWhiteSpace(version))
                 {
