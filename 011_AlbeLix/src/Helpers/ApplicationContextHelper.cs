@@ -10,7 +10,7 @@ namespace AlbeLix.Helpers
     {
         public static bool IsAdministrator()
         {
-            var identity = WindowsIdentity.GetCurrent();
+            using var identity = WindowsIdentity.GetCurrent();
             if (identity == null) return false;
             var principal = new WindowsPrincipal(identity);
             return principal.IsInRole(WindowsBuiltInRole.Administrator);
