@@ -28,8 +28,8 @@ public static class UserHelper
 
         if(withoutDomain && userName != null)
         {
-            var intherDomain = userName.Split('\\');
-            user = intherDomain[intherDomain.Length - 1];
+            var domainParts = userName.Split('\\');
+            user = domainParts[domainParts.Length - 1];
         }
         else
         {
@@ -51,8 +51,8 @@ public static class UserHelper
 
         if(withoutDomain)
         {
-            var intherDomain = userName.Split('\\');
-            return intherDomain[intherDomain.Length - 1];
+            var domainParts = userName.Split('\\');
+            return domainParts[domainParts.Length - 1];
         }
 
         return userName;
