@@ -26,12 +26,12 @@ public class LocalEndpointRequest
         if (obj is not LocalEndpointRequest data) return false;
         // Values match when both are null, or both hold the same keys with equal values. E.g. {a:
         // 1} equals {a: 1} but not {a: 2} or {a: 1, b: 2}. AccessToken is not compared.
-        var cmp = Values != null && data.Values != null
+        var valuesMatch = Values != null && data.Values != null
             ? Values.Keys.Count == data.Values.Keys.Count &&
             Values.Keys.All(k => data.Values.ContainsKey(k) && string.Equals(Values[k], data.Values[k]))
             : Values == null && data.Values == null;
-        var cmp2 = string.Equals(Route, data.Route);
-        return cmp && cmp2;
+        var routesMatch = string.Equals(Route, data.Route);
+        return valuesMatch && routesMatch;
     }
 
     public override int GetHashCode()
