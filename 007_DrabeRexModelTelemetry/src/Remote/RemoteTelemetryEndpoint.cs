@@ -95,8 +95,8 @@ public sealed class RemoteTelemetryEndpoint : IRemoteTelemetryEndpoint
             var jNode2 = jNode["data"];
             // Each member is serialized back to JSON text, so callers get raw JSON strings rather
             // than typed objects.
-            meta = JsonSerializer.Serialize(jNode1);
-            data = JsonSerializer.Serialize(jNode2);
+            meta = jNode1 is null ? string.Empty : JsonSerializer.Serialize(jNode1);
+            data = jNode2 is null ? string.Empty : JsonSerializer.Serialize(jNode2);
             // An empty object or array, as in "meta": [], becomes an empty string.
             if (string.Equals(meta, "{}") || string.Equals(meta, "[]")) meta = string.Empty;
             if (string.Equals(data, "{}") || string.Equals(data, "[]")) data = string.Empty;
