@@ -91,12 +91,12 @@ public sealed class RemoteTelemetryEndpoint : IRemoteTelemetryEndpoint
         if (!string.IsNullOrWhiteSpace(restResponse.Content))
         {
             var jNode = System.Text.Json.Nodes.JsonNode.Parse(restResponse.Content);
-            var jNode1 = jNode["meta"];
-            var jNode2 = jNode["data"];
+            var metaNode = jNode["meta"];
+            var dataNode = jNode["data"];
             // Each member is serialized back to JSON text, so callers get raw JSON strings rather
             // than typed objects.
-            meta = jNode1 is null ? string.Empty : JsonSerializer.Serialize(jNode1);
-            data = jNode2 is null ? string.Empty : JsonSerializer.Serialize(jNode2);
+            meta = metaNode is null ? string.Empty : JsonSerializer.Serialize(metaNode);
+            data = dataNode is null ? string.Empty : JsonSerializer.Serialize(dataNode);
             // An empty object or array, as in "meta": [], becomes an empty string.
             if (string.Equals(meta, "{}") || string.Equals(meta, "[]")) meta = string.Empty;
             if (string.Equals(data, "{}") || string.Equals(data, "[]")) data = string.Empty;
