@@ -14,13 +14,23 @@ namespace Alnetor.Launcher.Update.Configuration
 
         public string ConfigurationFile { get; set; }
 
+        // UriBuilder because SpecialFolder ApplicationData return wrong path if user is different
+        // https://stackoverflow.com/questions/5046931/is-there-an-alternative-to-environment-specialfolder-applicationdata-for-window
+        private string ConfigurationPath
+        {
+            get
+            {
+                UriBuilder uri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
+                return Path.Combine(Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path)), ConfigurationFile);
+            }
+        }
+
         public void Save(T details)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             try
             {
-                UriBuilder uri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
-                using (TextWriter writer = new StreamWriter(Path.Combine(Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path)), ConfigurationFile)))
+                using (TextWriter writer = new StreamWriter(ConfigurationPath))
                 {
                     serializer.Serialize(writer, details);
                 }
@@ -36,10 +46,7 @@ namespace Alnetor.Launcher.Update.Configuration
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             try
             {
-                // UriBuilder because SpecialFolder ApplicationData return wrong path if user is different
-                // https://stackoverflow.com/questions/5046931/is-there-an-alternative-to-environment-specialfolder-applicationdata-for-window
-                UriBuilder uri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
-                using (TextReader reader = new StreamReader(Path.Combine(Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path)), ConfigurationFile)))
+                using (TextReader reader = new StreamReader(ConfigurationPath))
                 {
                     result = serializer.Deserialize(reader) as T;
                 }
