@@ -142,5 +142,17 @@ namespace Tests
             StartedWith(temp);
             Assert.Equal(new[] { "-file", "My Pictures/cat.png" }, File.ReadAllLines(Path.Combine(temp.File("Program"), "args.txt")));
         }
+
+        [Fact]
+        public void MissingLauncherConfiguration_EndsQuietlyWithoutStartingTheProgram()
+        {
+            using var temp = new TempFolder();
+            Layout(temp, "Program");
+            File.Delete(temp.File("Launcher.cfg"));
+
+            Run(temp, "");
+
+            Assert.False(File.Exists(Path.Combine(temp.File("Program"), "started.txt")));
+        }
     }
 }

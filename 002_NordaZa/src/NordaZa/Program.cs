@@ -26,6 +26,11 @@ namespace NordaZa
         {
             ConfigurationManager<UpdateConfiguration> configurationManager = new ConfigurationManager<UpdateConfiguration>();
             UpdateConfiguration updateConfiguration = configurationManager.Load();
+            // Load gives null for a missing or malformed Launcher.cfg: then the program to start is unknown.
+            if (updateConfiguration == null)
+            {
+                return;
+            }
             FillDefaults(ref updateConfiguration);
 
             if (args.Length > 0 && args[0] == _restartParameter)
