@@ -339,7 +339,20 @@ namespace EasyLineArt.ViewModel.ViewModels
             InvokePropertyChanged(nameof(HasLegend));
             StartOver();
             _originalOutputImage = null;
-            _currentTemplate = await _templateGenerator.GenerateAsync(SelectedTemplate, _random.Next(), 600);
+            var generation = ++_templateGeneration;
+            GeneratedTemplate template = null;
+            try
+            {
+                template = await _templateGenerator.GenerateAsync(SelectedTemplate, _random.Next(), 600);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Template generation failed: " + ex.Message, ex);
+            }
+            // A later selection has started its own generation, which owns the template and IsBusy.
+            if (generation != _templateGeneration)
+                return;
+            _currentTemplate = template;
             _telemetryService.RecordEvent("pattern", _usedTemplate, SelectedTemplate.ToString(), 0, false);
             InitBrushBuffer();
             RefreshPreview();
@@ -620,6 +633,7 @@ namespace EasyLineArt.ViewModel.ViewModels
         private TemplateType _selectedTemplate;
         private System.Windows.Media.Imaging.BitmapSource _previewImage;
         private GeneratedTemplate _currentTemplate;
+        private int _templateGeneration;
         private BitmapSource _originalOutputImage;
         private bool _isBusy;
         private NumberColorEntry _activePaletteEntry;
@@ -858,6 +872,7 @@ namespace EasyLineArt.ViewModel.ViewModels
                 StatusText = _language.GetTranslation("EasyLineArt.PatternView.Error") + " : " + ex.Message;
                 _log.Error(ex.Message, ex);
                 IsProcessing = false;
+                IsBusy = false;
             }
         }
 
