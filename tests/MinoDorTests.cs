@@ -62,6 +62,7 @@ namespace Tests
                 File.WriteAllText(settingsFile, "{\"Language\":\"de-DE\"}");
                 Directory.CreateDirectory(Path.Combine(settingsFolder, "Templates"));
                 File.WriteAllText(Path.Combine(settingsFolder, "Templates", "a.json"), "A");
+                Directory.CreateDirectory(Path.Combine(settingsFolder, "Templates", "Sub"));
                 var configuration = new SettingsExportImportConfiguration(VersionCompatibility.SameMajor,
                     new Dictionary<string, List<string>> { { "Templates", null } }, new List<string> { "Settings.json" });
 
@@ -76,6 +77,8 @@ namespace Tests
                 File.WriteAllText(settingsFile, "changed");
                 File.Delete(Path.Combine(settingsFolder, "Templates", "a.json"));
                 var importFolder = Path.Combine(settingsFolder, "SettingsImport");
+                // Left by an earlier import that failed: the subfolder's folder entry finds it in place.
+                Directory.CreateDirectory(Path.Combine(importFolder, "Templates", "Sub"));
                 Assert.True(SettingsExportImportHelper.ExtractZipFile(null, app, zip, importFolder));
                 Assert.False(File.Exists(Path.Combine(importFolder, "SettingsMetaData.json")));
 

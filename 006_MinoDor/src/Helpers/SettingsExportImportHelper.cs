@@ -108,9 +108,10 @@ namespace MinoDor.Helpers
                             continue;
                         }
 
-                        // Entries ending in a separator are treated as folders. Zip entries
-                        // written with '/' do not match this check on Windows.
-                        if (entry.FullName.EndsWith(Path.DirectorySeparatorChar.ToString()) && !Directory.Exists(targetFilePath))
+                        // Entries ending in a separator are treated as folders, whether or not the
+                        // folder exists already. Zip entries written with '/' do not match this
+                        // check on Windows.
+                        if (entry.FullName.EndsWith(Path.DirectorySeparatorChar.ToString()))
                         {
                             Directory.CreateDirectory(targetFilePath);
                         }
