@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
@@ -129,6 +132,34 @@ namespace Tests
             Assert.Equal(TelemetrySendStatus.Ok, online.SendLocalTelemetry(true));
             Assert.Single(Received(label));
             Assert.Equal(0, online.GetTelemetryEntryCount());
+        }
+
+        [Fact]
+        public void ServerAnswersWithAnHtmlPage_TheStatusIsStillMapped()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add(host);
+            listener.Start();
+            var reply = Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                var page = Encoding.UTF8.GetBytes("<html><body>Down for maintenance</body></html>");
+                context.Response.StatusCode = 503;
+                context.Response.ContentType = "text/html";
+                context.Response.OutputStream.Write(page, 0, page.Length);
+                context.Response.Close();
+            });
+            var service = new RemoteTelemetryService(new RemoteTelemetryEndpoint(_fixture.App, host + "v1", "token"), null);
+
+            var response = service.SendSingleTelemetry(new TelemetryEventDataPoint(TelemetryType.Event, "tests", "maintenance", 42,
+                "html", 0, DateTime.Now, "1.5", null, null, null, false));
+
+            Assert.Equal(TelemetrySendStatus.ServerMaintenance, response.TelemetrySendStatus);
+            reply.Wait();
         }
 
         [Fact]

@@ -87,16 +87,25 @@ public sealed class RemoteTelemetryEndpoint : IRemoteTelemetryEndpoint
         var meta = string.Empty;
         var data = string.Empty;
         // An empty or whitespace body skips parsing and leaves meta and data as empty strings, so
-        // the response still carries the status code and headers.
+        // the response still carries the status code and headers. So does a body that is not a
+        // JSON object, such as an HTML error page.
         if (!string.IsNullOrWhiteSpace(restResponse.Content))
         {
-            var jNode = System.Text.Json.Nodes.JsonNode.Parse(restResponse.Content);
-            var metaNode = jNode["meta"];
-            var dataNode = jNode["data"];
-            // Each member is serialized back to JSON text, so callers get raw JSON strings rather
-            // than typed objects.
-            meta = metaNode is null ? string.Empty : JsonSerializer.Serialize(metaNode);
-            data = dataNode is null ? string.Empty : JsonSerializer.Serialize(dataNode);
+            try
+            {
+                var jNode = System.Text.Json.Nodes.JsonNode.Parse(restResponse.Content);
+                var metaNode = jNode["meta"];
+                var dataNode = jNode["data"];
+                // Each member is serialized back to JSON text, so callers get raw JSON strings rather
+                // than typed objects.
+                meta = metaNode is null ? string.Empty : JsonSerializer.Serialize(metaNode);
+                data = dataNode is null ? string.Empty : JsonSerializer.Serialize(dataNode);
+            }
+            catch (Exception)
+            {
+                meta = string.Empty;
+                data = string.Empty;
+            }
             // An empty object or array, as in "meta": [], becomes an empty string.
             if (string.Equals(meta, "{}") || string.Equals(meta, "[]")) meta = string.Empty;
             if (string.Equals(data, "{}") || string.Equals(data, "[]")) data = string.Empty;
