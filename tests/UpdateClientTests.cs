@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 using AbUpdate;
@@ -50,6 +51,16 @@ namespace Tests
             Assert.Equal(UpdateType.Automatic, older.UpdateType);
             Assert.NotNull(older.UpdateUri);
             Assert.False(same.IsUpdateAvailable);
+        }
+
+        [Fact]
+        public async Task CheckForUpdate_ServerUnreachable_Fails_RatherThanReportingNoUpdate()
+        {
+            using var temp = new TempFolder();
+            var manager = new AbUpdateManager(null, new RemoteUpdateService(null,
+                new RemoteUpdateEndpoint(App(1.5), null, "http://127.0.0.1:1", AbUpdateFacade.UpdateToken), temp.Path));
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => manager.CheckForUpdateAsync(App(1.5), new CultureInfo("de-DE"), false));
         }
 
         [Fact]

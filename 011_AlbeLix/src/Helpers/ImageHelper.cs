@@ -47,9 +47,9 @@ public static class ImageHelper
 
         try
         {
-            // new Uri(path) needs an absolute path here; a relative path throws
-            // UriFormatException, which the catch turns into a logged null.
-            return LoadImageFromUri( new Uri( path ), freeze );
+            // new Uri(path) needs an absolute path, so a relative one is resolved against the
+            // current directory first, as File.Exists above resolved it.
+            return LoadImageFromUri( new Uri( Path.GetFullPath( path ) ), freeze );
         }
         catch( Exception ex )
         {

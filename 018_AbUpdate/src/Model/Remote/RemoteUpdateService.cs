@@ -39,7 +39,7 @@ namespace AbUpdate.Model.Remote
         }
 
         /// <summary>
-        /// Any answer but 200 with data counts as "no update".
+        /// Any answer but 200 with data, no answer included, is a failed check and throws.
         /// </summary>
         public async Task<UpdateCheckResult> GetUpdateInformationAsync(AppInformation appInformation, CultureInfo culture, bool isDebug)
         {
@@ -55,7 +55,7 @@ namespace AbUpdate.Model.Remote
             if (response.ResponseCode != 200 || string.IsNullOrEmpty(response.Data))
             {
                 _log?.Warn($"Update check failed ({response.ResponseCode})");
-                return new UpdateCheckResult();
+                throw new HttpRequestException($"Update check failed ({response.ResponseCode})");
             }
 
             return JsonSerializer.Deserialize<UpdateCheckResult>(response.Data, _jsonSerializerOptions);

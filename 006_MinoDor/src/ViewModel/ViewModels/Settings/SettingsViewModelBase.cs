@@ -389,10 +389,16 @@ namespace MinoDor.ViewModel.ViewModels.Settings
                             UpdateDownloadText = Application.Current.TryFindResource("MinoDor.UpdateSettings.UpdateCheck.CheckingForUpdate") as string;
 
                             // The continuation has no scheduler, so the properties below are set
-                            // from a background thread. result.Result rethrows if the check
-                            // faulted.
+                            // from a background thread. A failed check shows the error text.
                             _abUpdateManager.CheckForUpdateAsync(AppInformation, LanguageViewModel.CurrentLanguage.CultureInfo, isDebug).ContinueWith(result =>
                             {
+                                if (result.IsFaulted)
+                                {
+                                    Logger?.Error("Error while checking for update", result.Exception);
+                                    UpdateDownloadText = Application.Current.TryFindResource("MinoDor.UpdateSettings.UpdateCheck.Error") as string;
+                                    return;
+                                }
+
                                 UpdateIsAvailable = result.Result.IsUpdateAvailable;
 
                                 if (UpdateIsAvailable)
